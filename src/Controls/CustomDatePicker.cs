@@ -1,0 +1,8 @@
+namespace ValviRel.Mobile.Controls;
+
+public class CustomDatePicker : DatePicker
+{
+    public CustomDatePicker()
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace ValviRel.Mobile.Enums;
+
+public enum CameraMode
+{
+    TakePicture,
+    ChoosePicture
+}

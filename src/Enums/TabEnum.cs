@@ -1,0 +1,10 @@
+namespace ValviRel.Mobile.Enums;
+
+public enum TabEnum
+{
+    LogTime,
+    Calendar,
+    Summary,
+    Feed,
+    Settings
+}

@@ -1,0 +1,5 @@
+namespace ValviRel.Mobile.Interfaces;
+public interface IDeviceIdentifierService
+{
+    string GetDeviceId();
+}

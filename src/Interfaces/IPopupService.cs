@@ -1,0 +1,6 @@
+namespace ValviRel.Mobile.Interfaces;
+public interface IPopupService
+{
+    void ShowPopup(string loaderText);
+    void HidePopup();
+}

@@ -1,0 +1,10 @@
+namespace ValviRel.Mobile.Models.Common;
+
+public enum HolidayStatus
+{
+    Unknown,
+    AuthorisedOps,
+    ApprovedPayroll,
+    Unapproved,
+    Worked
+}

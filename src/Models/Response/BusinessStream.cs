@@ -1,0 +1,8 @@
+namespace ValviRel.Mobile.Models.Response;
+
+public enum BusinessStream
+{
+    Unknown,
+    Security,
+    Cleaning
+}

@@ -1,0 +1,6 @@
+namespace ValviRel.Mobile
+{
+    public partial class Resource
+    {
+    }
+}

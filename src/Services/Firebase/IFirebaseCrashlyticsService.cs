@@ -1,0 +1,7 @@
+using System;
+
+namespace ValviRel.Mobile.Services.Firebase;
+public interface IFirebaseCrashlyticsService
+{
+    void Log(Exception ex);
+}

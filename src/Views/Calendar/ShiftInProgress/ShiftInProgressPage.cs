@@ -1,0 +1,6 @@
+namespace ValviRel.Mobile.Views.Calendar.ShiftInProgress
+{
+    public partial class ShiftInProgressPage
+    {
+    }
+}

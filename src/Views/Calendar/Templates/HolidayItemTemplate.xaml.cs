@@ -1,0 +1,9 @@
+namespace ValviRel.Mobile.Views.Calendar.Templates;
+
+public partial class HolidayItemTemplate : ContentView
+{
+	public HolidayItemTemplate()
+	{
+		InitializeComponent();
+	}
+}
