@@ -4,7 +4,6 @@ using Newtonsoft.Json.Linq;
 using System;
 using System.Net;
 using System.Net.Http;
-using ValviRel.Mobile.Services.Statics;
 
 namespace ValviRel.Mobile.Helpers
 {

@@ -1,4 +1,3 @@
-using ValviRel.Mobile.Services.Statics;
 using Newtonsoft.Json;
 using System;
 
@@ -38,7 +37,7 @@ public class Iso8601Converter : JsonConverter
 
             if (DateTimeOffset.TryParse(stringValue, out DateTimeOffset result))
             {
-                return result;
+                return new Iso8601SerializableDateTimeOffset(result);
             }
 
             throw new Exception($"Failed to parse '{stringValue}' to a DateTimeOffset");

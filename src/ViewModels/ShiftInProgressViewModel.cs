@@ -642,7 +642,7 @@ public partial class ShiftInProgressViewModel : BaseViewModel, IQueryAttributabl
             try
             {
                 var position = await locationService.AquireLocationAsync(500, TimeSpan.FromSeconds(60));
-                using var cts = new CancellationTokenHelper().CreateCts() ?? new CancellationTokenSource();
+                using var cts = CTSHelper.CreateCts() ?? new CancellationTokenSource();
 
                 var duressCallResult = await apiService.DuressCallAsync(position?.Latitude, position?.Longitude, duressId, siteCode, cts.Token);
             }

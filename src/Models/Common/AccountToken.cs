@@ -1,5 +1,6 @@
 using ValviRel.Mobile.Models.Response;
 using System;
+using System.Globalization;
 using System.IdentityModel.Tokens.Jwt;
 
 namespace ValviRel.Mobile.Models.Common;
@@ -27,8 +28,8 @@ public class AccountToken
                 jwt.Payload.ContainsKey("expires_in") &&
                 jwt.Payload.ContainsKey("issued_at"))
             {
-                var seconds = jwt.Payload["expires_in"] as long?;
-                var issuedAt = jwt.Payload["issued_at"] as DateTime?;
+                long? seconds = Convert.ToInt64(jwt.Payload["expires_in"]);
+                DateTime? issuedAt = DateTime.Parse(Convert.ToString(jwt.Payload["issued_at"], CultureInfo.InvariantCulture), CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal);
 
                 if (seconds.HasValue && issuedAt.HasValue)
                 {

@@ -12,7 +12,7 @@ namespace ValviRel.Mobile.Models.Common
     {
         public Holiday Holiday { get; set; }
         public Shift Shift { get; set; }
-        [JsonIgnore] public string ShiftHours => Shift.GetShiftTimes(withDate: true);
+        [JsonIgnore] public string ShiftHours => Shift.GetShiftTimes(includeDay: true);
         [JsonIgnore] public bool ShowShiftHours => !string.IsNullOrWhiteSpace(ShiftHours);
         [JsonIgnore] public string SiteName => Site?.SiteName;
         [JsonIgnore] public string AddressLine1 => Site?.AddressLine1;

@@ -95,6 +95,7 @@ namespace ValviRel.Mobile.Models.Common
         /// fallback also covers Unknown and other statuses before their end. Each key must exist in
         /// the app resources as a Color. A new brush is made on every read.
         /// </summary>
+        [JsonIgnore]
         public Brush IndicatorColour
         {
             get

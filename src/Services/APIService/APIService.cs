@@ -39,7 +39,7 @@ namespace ValviRel.Mobile.Services.APIService
       }
     }
 
-    public async Task<HttpResult<LoginResponseSet>?> LoginAsync(
+    public async Task<HttpResult<LoginResponseSet>> LoginAsync(
       string emailAddress,
       string password,
       string description,
@@ -82,7 +82,7 @@ namespace ValviRel.Mobile.Services.APIService
       }
     }
 
-    public async Task<HttpResult<CalendarResponseSet>?> CalendarAsync(
+    public async Task<HttpResult<CalendarResponseSet>> CalendarAsync(
       DateTimeOffset startTime,
       DateTimeOffset endTime,
       CalendarFilterBy filterBy,
@@ -114,7 +114,7 @@ namespace ValviRel.Mobile.Services.APIService
       }
     }
 
-    public async Task<HttpResult<ShiftResponseSet>?> ShiftsAsync(
+    public async Task<HttpResult<ShiftResponseSet>> ShiftsAsync(
       DateTimeOffset startTime,
       DateTimeOffset endTime,
       CancellationToken cancellationToken)
@@ -141,7 +141,7 @@ namespace ValviRel.Mobile.Services.APIService
       }
     }
 
-    public async Task<HttpResult<HolidayResponseSet>?> HolidaysAsync(
+    public async Task<HttpResult<HolidayResponseSet>> HolidaysAsync(
       DateTimeOffset startTime,
       DateTimeOffset endTime,
       CancellationToken cancellationToken)
@@ -168,7 +168,7 @@ namespace ValviRel.Mobile.Services.APIService
       }
     }
 
-    public async Task<HttpResult<CreateHolidayResponseSet>?> CreateHolidayAsync(
+    public async Task<HttpResult<CreateHolidayResponseSet>> CreateHolidayAsync(
       DateTimeOffset startTime,
       DateTimeOffset endTime,
       long? siteCode,
@@ -202,7 +202,7 @@ namespace ValviRel.Mobile.Services.APIService
       }
     }
     
-    public async Task<HttpResult<BookResponseSet>?> BookAsync(BookRequestSet request, CancellationToken cancellationToken)
+    public async Task<HttpResult<BookResponseSet>> BookAsync(BookRequestSet request, CancellationToken cancellationToken)
     {
       try
       {
@@ -222,7 +222,7 @@ namespace ValviRel.Mobile.Services.APIService
       }
     }
 
-    public async Task<HttpResult<ForgottenPasswordResponseSet>?> ForgottenPasswordAsync(
+    public async Task<HttpResult<ForgottenPasswordResponseSet>> ForgottenPasswordAsync(
       string emailAddress,
       CancellationToken cancellationToken)
     {
@@ -251,7 +251,7 @@ namespace ValviRel.Mobile.Services.APIService
       }
     }
 
-    public async Task<HttpResult<LogoutResponseSet>?> LogoutAsync(CancellationToken cancellationToken)
+    public async Task<HttpResult<LogoutResponseSet>> LogoutAsync(CancellationToken cancellationToken)
     {
       try
       {
@@ -273,7 +273,7 @@ namespace ValviRel.Mobile.Services.APIService
       }
     }
     
-    public async Task<HttpResult<SiteInfoResponseSet>?> SiteInfoAsync(
+    public async Task<HttpResult<SiteInfoResponseSet>> SiteInfoAsync(
       long siteCode,
       CancellationToken cancellationToken)
     {
@@ -298,7 +298,7 @@ namespace ValviRel.Mobile.Services.APIService
       }
     }
 
-    public async Task<HttpResult<DuressCallResponseSet>?> DuressCallAsync(
+    public async Task<HttpResult<DuressCallResponseSet>> DuressCallAsync(
       double? latitude,
       double? longitude,
       long? duressID,
@@ -334,7 +334,7 @@ namespace ValviRel.Mobile.Services.APIService
       }
     }
     
-    public async Task<HttpResult<SummaryResponseSet>?> SummaryAsync(
+    public async Task<HttpResult<SummaryResponseSet>> SummaryAsync(
       DateTimeOffset startTime,
       DateTimeOffset endTime,
       CancellationToken cancellationToken)
@@ -361,7 +361,7 @@ namespace ValviRel.Mobile.Services.APIService
       }
     }
 
-    public async Task<HttpResult<SASResponse>?> GetSasAsync(CancellationToken cancellationToken)
+    public async Task<HttpResult<SASResponse>> GetSasAsync(CancellationToken cancellationToken)
     {
       try
       {

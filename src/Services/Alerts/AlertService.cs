@@ -28,4 +28,10 @@ public class AlertService : IAlertService
       positive,
       negative);
   }
+
+  public async Task<bool> ShowAutoLogoutAlert(string message, string logout, string cancel, TimeSpan duration)
+  {
+    var answer = ShowAlertAsync(string.Empty, message, logout, cancel);
+    return await Task.WhenAny(answer, Task.Delay(duration)) != answer || answer.Result;
+  }
 }

@@ -22,6 +22,7 @@ namespace ValviRel.Services.AppState
     {
         private readonly ISecureStorageService _secureStorageService;
         private readonly IHashingService _hashingService;
+        [JsonIgnore]
         public ISettingsService _settingService;
         public List<Appointment> Appointments { get; set; }
         public List<Appointment> ShiftAppointments { get; set; }
@@ -238,8 +239,13 @@ namespace ValviRel.Services.AppState
             }
             set
             {
-                _userEmail = value;
+                _settingService.AddOrUpdateValue(CoreSettingConstants.CachedEmailKey, value);
             }
+        }
+
+        public bool IsOfflineModeAvailable(string email)
+        {
+            return !string.IsNullOrWhiteSpace(email) && File.Exists(GetCachePath(email));
         }
 
         public void SaveToFile()
