@@ -1,13 +1,9 @@
 using ValviRel.Mobile.Views;
 using ValviRel.Mobile.Views.Announcement;
-using ValviRel.Mobile.Views.Blogs;
 using ValviRel.Mobile.Views.Calendar;
 using ValviRel.Mobile.Views.Calendar.ShiftInProgress;
 using ValviRel.Mobile.Views.FeedBack;
 using ValviRel.Mobile.Views.LogTime;
-using ValviRel.Mobile.Views.Offers;
-using ValviRel.Mobile.Views.Surveys;
-using ValviRel.Views.Logtime;
 
 namespace ValviRel.Mobile;
 

@@ -6,7 +6,6 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 using ValviRel.Mobile.Constants;
-using ValviRel.Mobile.Helpers.App;
 using ValviRel.Mobile.Services.LocalNotifications;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui;
@@ -18,7 +17,7 @@ using Microsoft.Maui.Graphics;
 using Plugin.Fingerprint;
 namespace ValviRel.Mobile
 {
-    [Activity(Theme = "@style/MainTheme", LaunchMode = LaunchMode.SingleTop)]
+    [Activity(Theme = "@style/MainTheme", MainLauncher = true, LaunchMode = LaunchMode.SingleTop)]
     public class MainActivity : MauiAppCompatActivity
     {
         public static MainActivity Instance { get; private set; }

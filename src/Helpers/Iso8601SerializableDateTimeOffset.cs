@@ -22,5 +22,7 @@ public class Iso8601SerializableDateTimeOffset
 
     public static implicit operator Iso8601SerializableDateTimeOffset(DateTimeOffset value) => new Iso8601SerializableDateTimeOffset(value);
 
+    public string ToString(string format) => Value.ToString(format);
+
     public override string ToString() => Value.ToString("o", CultureInfo.InvariantCulture);
 }

@@ -10,7 +10,6 @@ using ValviRel.Mobile.Services.APIService;
 using ValviRel.Mobile.Services.Alerts;
 using ValviRel.Mobile.Services.Firebase;
 using ValviRel.Mobile.Services.Messages;
-using ValviRel.Mobile.Services.Storage;
 using ValviRel.Mobile.ViewModels.Base;
 using ValviRel.Mobile.Views.Announcement;
 using ValviRel.Mobile.Views.Calendar;

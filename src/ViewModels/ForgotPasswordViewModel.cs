@@ -77,7 +77,7 @@ namespace ValviRel.Mobile.ViewModels
                 if (! await AlertIfOfflinePostFailAsync(CoreStringResources.ForgotPassword_Failed_AlertTitle))
                 {
                     var errorMessageHelper = new ErrorMessageHelper();
-                    string message = errorMessageHelper.HttpErrorMessage(result, ErrorMessageHelper.ModuleType.ForgotPass);
+                    string message = errorMessageHelper.HttpErrorMessage<ForgottenPasswordResponseSet>(result, ErrorMessageHelper.ModuleType.ForgotPass);
                     // If the helper gives an empty or whitespace message, the generic failure text
                     // is used.
                     if (string.IsNullOrWhiteSpace(message))

@@ -96,7 +96,7 @@ namespace ValviRel.Mobile.ViewModels
                 var startDate = DateTimeHelpers.GetUKDateTime(dateFrom.Year, dateFrom.Month, dateFrom.Day, 0, 0, 0);
                 var endDate = DateTimeHelpers.GetUKDateTime(dateTo.Year, dateTo.Month, dateTo.Day, 23, 59, 59);
                
-                response = await _apiService.CreateHolidayAsync(startDate, endDate, CancellationToken : CTS.Token);
+                response = await _apiService.CreateHolidayAsync(startDate, endDate, null, cancellationToken: CTS.Token);
             }
             finally
             {
@@ -109,7 +109,7 @@ namespace ValviRel.Mobile.ViewModels
 
                 await Shell.Current.GoToAsync("..");
 
-                var appStateAppts = response.Response?.HolidayResult?.Select(h => new Appointment(h)).ToArray();
+                var appStateAppts = response.Response?.HolidayResult?.Select(h => new Appointment(h, null, null)).ToArray();
                 if (appStateAppts != null)
                 {
                     _appStateService.AddAppointments(appStateAppts);
@@ -129,7 +129,7 @@ namespace ValviRel.Mobile.ViewModels
                 if (await AlertIfOfflinePostFailAsync(title))
                     return;
 
-                var message = new ErrorMessageHelper().HttpErrorMessage(response, ErrorMessageHelper.ModuleType.Holiday);
+                var message = new ErrorMessageHelper().HttpErrorMessage<Models.Response.CreateHolidayResponseSet>(response, ErrorMessageHelper.ModuleType.Holiday);
                 if (string.IsNullOrWhiteSpace(message))
                     message = CoreStringResources.RequestHoliday_Failed_AlertMessage;
 

@@ -18,7 +18,6 @@ using ValviRel.Mobile.Services.MediaService;
 using ValviRel.Mobile.Services.Messages;
 using ValviRel.Mobile.Services.SecureStorageService;
 using ValviRel.Mobile.ViewModels.Base;
-using ValviRel.Mobile.ViewModels.Request;
 using ValviRel.Extensions;
 
 namespace ValviRel.Mobile.ViewModels;

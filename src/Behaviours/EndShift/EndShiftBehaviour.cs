@@ -8,7 +8,6 @@ using ValviRel.Mobile.Services.APIService;
 using ValviRel.Mobile.Services.AppState;
 using ValviRel.Mobile.Services.MediaService;
 using ValviRel.Mobile.Services.Messages;
-using ValviRel.Mobile.ViewModels.BottomNavigationViewModels;
 
 namespace ValviRel.Mobile.Behaviours.EndShift;
 public class EndShiftBehaviour : IEndShiftBehaviour

@@ -4,7 +4,6 @@ using ValviRel.Mobile.Models.Response;
 using ValviRel.Mobile.Services.APIService;
 using ValviRel.Mobile.Services.AppState;
 using ValviRel.Mobile.Services.MediaService;
-using ValviRel.Mobile.ViewModels.BottomNavigationViewModels;
 
 namespace ValviRel.Mobile.Behaviours.EndShift;
 public interface IEndShiftBehaviour

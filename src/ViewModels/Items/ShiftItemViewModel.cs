@@ -19,7 +19,7 @@ using Microsoft.Extensions.DependencyInjection;
 
 namespace ValviRel.Mobile.ViewModels.Items;
 
-public class ShiftItemViewModel : AppointmentItemViewModel
+public partial class ShiftItemViewModel : AppointmentItemViewModel
 {
     #region - Private Local Properties -
     IAppStateService _appStateService = new ValviRel.Services.AppState.AppStateService();

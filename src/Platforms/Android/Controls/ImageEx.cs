@@ -7,7 +7,7 @@ namespace ValviRel.Mobile.Platforms.Android.Controls;
 
 static class ImageEx
 {
-    public static void ApplyColor(ImageView imageView, Color color)
+    public static void ApplyColor(ImageView imageView, Microsoft.Maui.Graphics.Color color)
     {
         imageView.SetColorFilter(new PorterDuffColorFilter(color.ToPlatform(), PorterDuff.Mode.SrcIn ?? throw new System.NullReferenceException()));   
     }

@@ -1,7 +1,6 @@
 using CommunityToolkit.Mvvm.Messaging;
 using ValviRel.Mobile.Models.Request;
 using ValviRel.Mobile.Models.Response;
-using ValviRel.Mobile.Services.Message;
 using Syncfusion.Maui.Scheduler;
 using System.Net.Http.Json;
 

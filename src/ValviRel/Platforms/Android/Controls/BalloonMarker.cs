@@ -20,7 +20,7 @@ namespace ValviRel.Platforms.Android.Controls
             _textView = (TextView)FindViewById(Resource.Id.MarkerTextView);
         }
 
-        public override void RefreshContent(Entry e, Highlight highlight)
+        public override void RefreshContent(MikePhil.Charting.Data.Entry e, Highlight highlight)
         {
             var val = e.GetY();
             _textView.Text = GetMarkerTextFunc?.Invoke(val) ?? val.ToString();
