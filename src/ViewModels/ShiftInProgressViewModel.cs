@@ -497,13 +497,9 @@ public partial class ShiftInProgressViewModel : BaseViewModel, IQueryAttributabl
                     var errorHelper = new ErrorMessageHelper();
                     string errorMessage = errorHelper.HttpErrorMessage<BookResponseSet>(bookRequestSetResult, ErrorMessageHelper.ModuleType.Book);
 
-                    if (!string.IsNullOrWhiteSpace(errorMessage))
+                    if (string.IsNullOrWhiteSpace(errorMessage))
                     {
                         errorMessage = CoreStringResources.CheckCall_FailedAlertMessage;
-                    }
-                    else
-                    {
-                        errorMessage = ValviRel.Mobile.Resources.CoreStringResources.ServerNotReachable;
                     }
 
                     if (await AlertIfOfflinePostFailAsync(errorMessage) is false)
@@ -669,6 +665,7 @@ public partial class ShiftInProgressViewModel : BaseViewModel, IQueryAttributabl
                     CheckCallTimes = [],
                     ShiftNote = "",
                 };
+                _appStateService.SetShiftDataCache(dataCache);
             }
 
             var yesNo = await _alertService.ShowAlertAsync(CoreStringResources.EndShift_CompleteAlertTitle,
@@ -724,6 +721,8 @@ public partial class ShiftInProgressViewModel : BaseViewModel, IQueryAttributabl
                             EndShifFunction(confirmLocationResult);
                         }
                     }
+                    else
+                        EndShifFunction(confirmLocationResult);
                     _appStateService.SaveToFile();
                 }
             }

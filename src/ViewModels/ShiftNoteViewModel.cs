@@ -3,6 +3,7 @@ using System.Diagnostics.CodeAnalysis;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
+using ValviRel.Mobile.Constants;
 using ValviRel.Mobile.Enums;
 using ValviRel.Mobile.Extensions;
 using ValviRel.Mobile.Helpers;
@@ -45,7 +46,7 @@ namespace ValviRel.Mobile.ViewModels
             get
             {
                 if (!HasNeededData) return string.Empty;
-                return Path.Combine(FileSystem.AppDataDirectory);
+                return Path.Combine(FileConstants.ShiftPhotoCachePath, _appointment.UniqueId);
             }
         }
 
@@ -90,7 +91,7 @@ namespace ValviRel.Mobile.ViewModels
         public void ApplyQueryAttributes(IDictionary<string, object> query)
         {
             _appointment = (Appointment)query["ShiftNote"];
-            OnPropertyChanged(nameof(ShiftNote));
+            OnPropertyChanged(nameof(Note));
         }
 
         public ShiftNoteViewModel(IAlertService alertService, IAppStateService appState, IPopupService popupService)
@@ -170,7 +171,8 @@ namespace ValviRel.Mobile.ViewModels
             if (photo != null)
             {
                 // save the file into local storage
-                string localFilePath = Path.Combine(FileSystem.AppDataDirectory, $"{Guid.NewGuid()}.jpg");
+                Directory.CreateDirectory(PhotoStorePath);
+                string localFilePath = Path.Combine(PhotoStorePath, $"{Guid.NewGuid()}.jpg");
                 string _fileName = Path.GetFileName(localFilePath);
 
                 using Stream sourceStream = await photo.OpenReadAsync();

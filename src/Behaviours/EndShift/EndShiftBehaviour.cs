@@ -93,9 +93,7 @@ public class EndShiftBehaviour : IEndShiftBehaviour
         {
             try
             {
-                var filePath = Path.Combine(shiftDirectory, file);
-
-                var result = await _photoUploadService.Upload(new UploadRequest(filePath, cancellationTkn));
+                var result = await _photoUploadService.Upload(new UploadRequest(file, cancellationTkn));
 
                 if (!string.IsNullOrWhiteSpace(result))
                     uploadedUrls.Add(result);

@@ -37,7 +37,6 @@ namespace ValviRel.Mobile.Views.Calendar
             {
                 string monthTitle = e.NewVisibleDates[6].ToString("MMMM yyyy");
                 Title = monthTitle;
-                Title = "";
                 IconImageSource = "calendartab.png";
                 return;
             }
@@ -56,7 +55,6 @@ namespace ValviRel.Mobile.Views.Calendar
                 {
                     Title = $"{firstDate:MMM} - {lastDate:MMM yyyy}";
                 }
-                Title = "";
                 IconImageSource = "calendartab.png";
             }
         }

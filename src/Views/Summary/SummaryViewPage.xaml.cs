@@ -30,6 +30,7 @@ public partial class SummaryViewPage
         InitializeComponent();
         BindingContext = summaryViewModel;
         this.summaryViewModel = summaryViewModel;
+        OnViewModelSet();
         WeakReferenceMessenger.Default.Register<MessageService>(this, async (r, m) =>
         {
             if (m.Value.Contains("Summary"))

@@ -1,8 +1,5 @@
 namespace ValviRel.Mobile.Views.Calendar.ShiftInProgress;
 
-using CommunityToolkit.Maui;
-using CommunityToolkit.Maui.Core;
-using CommunityToolkit.Maui.Extensions;
 using ValviRel.Mobile.Controls;
 using ValviRel.Mobile.Helpers;
 using ValviRel.Mobile.Models.Common;
@@ -11,8 +8,10 @@ using ValviRel.Mobile.ViewModels;
 
 public partial class ShiftInProgressPage : ContentPage
 {
-    public ShiftInProgressPage()
+    public ShiftInProgressPage(ShiftInProgressViewModel shiftInProgressViewModel)
     {
         this.InitializeComponent();
+        BindingContext = shiftInProgressViewModel;
+        CheckCallList.ItemTemplate = new DataTemplate(() => new CheckCallLogTemplate().LoadDataTemplate());
     }
 }
