@@ -1,3 +1,4 @@
+using System.IdentityModel.Tokens.Jwt;
 using Newtonsoft.Json;
 using ValviRel.Mobile.Helpers;
 using ValviRel.Mobile.Models.Common;
@@ -53,5 +54,19 @@ public class HelperRuleTests
 
         var fromString = JsonConvert.DeserializeObject<Shift>("{\"StartTime\":\"2026-12-18T21:30:00+01:00\"}", new JsonSerializerSettings { DateParseHandling = DateParseHandling.None });
         Assert.Equal(start, (DateTimeOffset)fromString.StartTime);
+    }
+
+    [Theory]
+    [InlineData(-3, true)]
+    [InlineData(0, false)]
+    public void TokenExpiresAfterItsLifetime(int hoursSinceIssued, bool expired)
+    {
+        var payload = new JwtPayload
+        {
+            ["expires_in"] = 7200,
+            ["issued_at"] = DateTime.UtcNow.AddHours(hoursSinceIssued).ToString("o")
+        };
+        var token = new JwtSecurityTokenHandler().WriteToken(new JwtSecurityToken(new JwtHeader(), payload));
+        Assert.Equal(expired, new AccountToken(token, "key", "a@b.c", default).HasExpired);
     }
 }
