@@ -50,13 +50,13 @@ namespace ValviRel.Mobile.ViewModels
 
         public void OnAppearing()
         {
-            Summary = SummaryData();
-            
-            if (SelectedDate == default)
-                return;
+            if (SelectedDate != default)
+            {
+                StartDate = SelectedDate;
+                EndDate = SelectedDate;
+            }
 
-            StartDate = SelectedDate;
-            EndDate = SelectedDate;
+            Summary = SummaryData();
         }
 
         public string SummaryData()
@@ -65,7 +65,7 @@ namespace ValviRel.Mobile.ViewModels
 
             var days = _appStateService.GetCalendar(
                     new DateTimeOffset(StartDate.AddDays(-1)), new DateTimeOffset(EndDate.AddDays(1)),
-                    CalendarFilterBy.Shifts).Where(s => s.StartTime.Date >= StartDate && s.StartTime.Date <= EndDate)
+                    CalendarFilterBy.Shifts).Where(s => s.StartTime.Date >= StartDate.Date && s.StartTime.Date <= EndDate)
                         .GroupBy(s => s.StartTime.Date).Select(g => (g.Key)).Count();
 
             return $"{summary}\r\n{CoreStringResources.RequestHoliday_SummaryDays}: {days}";

@@ -455,8 +455,6 @@ public partial class ShiftItemViewModel : AppointmentItemViewModel
             {
                 await _alertService.ShowAlertAsync(string.Empty, CoreStringResources.RequestHoliday_Success_AlertMessage, CoreStringResources.Alert_Button_OK);
 
-                await Shell.Current.GoToAsync("..");
-
                 var addHolidayAppointments = result.Response?.HolidayResult;
 
                 if (addHolidayAppointments != null)
