@@ -175,7 +175,8 @@ namespace ValviRel.Mobile.ViewModels
                 string localFilePath = Path.Combine(PhotoStorePath, $"{Guid.NewGuid()}.jpg");
                 string _fileName = Path.GetFileName(localFilePath);
 
-                using Stream sourceStream = await photo.OpenReadAsync();
+                // FileResult.OpenReadAsync has no implementation on this build: read the picture from its path.
+                using Stream sourceStream = File.OpenRead(photo.FullPath);
 
                 using FileStream localFileStream = File.OpenWrite(localFilePath);
 

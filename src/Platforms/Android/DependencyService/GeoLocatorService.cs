@@ -90,10 +90,7 @@ public class GeoLocatorService : IGeoLocatorService
                 var photo = await MediaPicker.Default.CapturePhotoAsync();
                 if (photo == null)
                     return new ConfirmLocationResult();
-                using var stream = await photo.OpenReadAsync();
-                using var memory = new MemoryStream();
-                await stream.CopyToAsync(memory);
-                return new ConfirmLocationResult(memory.ToArray());
+                return new ConfirmLocationResult(await File.ReadAllBytesAsync(photo.FullPath));
             }
 
             if (choice != CoreStringResources.Location_Take_Photo_Alert_TryAgainButton)
