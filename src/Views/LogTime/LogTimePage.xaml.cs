@@ -1,4 +1,5 @@
 using CommunityToolkit.Mvvm.Messaging;
+using ValviRel.Mobile.Services.Messages;
 using ValviRel.Services.Common;
 using ValviRel.ViewModels;
 namespace ValviRel.Mobile.Views.LogTime
@@ -15,6 +16,7 @@ namespace ValviRel.Mobile.Views.LogTime
         {
             InitializeComponent();
             BindingContext = logTimeViewModel;
+            WeakReferenceMessenger.Default.Register<LogTimePage, ShiftEndedMessage>(this, (r, m) => r.ShowThankyouMessage());
         }
 
         private async void FadeThanksOut()
