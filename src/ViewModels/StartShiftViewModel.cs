@@ -101,6 +101,7 @@ namespace ValviRel.Mobile.ViewModels
                 if (result?.IsCompleted == true && result.Response?.ResponseHeader?.Error == false)
                 {
                     _appStateService.UpdateAppointmentShift(appointment, result.Response.ClockResult?.Shift);
+                    IPlatformApplication.Current.Services.GetService<Behaviours.LocalNotificationBehaviour.ILocalNotificationBehaviour>().UpdateLocalNotifications();
                     _appStateService.SaveToFile();
                     await Shell.Current.GoToAsync("..");
                     WeakReferenceMessenger.Default.Send(new ShiftInDataMessenger(appointment.UniqueId));

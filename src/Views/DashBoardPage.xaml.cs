@@ -249,8 +249,12 @@ public partial class DashBoardPage : ContentPage
     {
         if (IsVisible)
         {
-            _timer = _app.GetTimerAccess();
-            _timer.Tick += (s, e) => RefreshData_Tick() ;
+            // The app's timer repeats: its tick is subscribed once, not at every restart.
+            if (_timer == null)
+            {
+                _timer = _app.GetTimerAccess();
+                _timer.Tick += (s, e) => RefreshData_Tick() ;
+            }
             _timer.Start();
         }
     }

@@ -70,6 +70,7 @@ public class EndShiftBehaviour : IEndShiftBehaviour
                 DeletePhotosStorage(appointment.UniqueId);
 
                 _appState.UpdateAppointmentShift(appointment, result.Response.ClockResult.Shift);
+                IPlatformApplication.Current.Services.GetService<LocalNotificationBehaviour.ILocalNotificationBehaviour>().CancelEndShiftNotification(appointment);
 
                 //DI is fine here.
                 WeakReferenceMessenger.Default.Send(new ShiftEndedMessage("ShiftEnded"));

@@ -1,6 +1,7 @@
 using CommunityToolkit.Mvvm.Messaging.Messages;
 using ValviRel.Behaviours.CalendarBehaviour;
 using ValviRel.Mobile.Behaviours.EndShift;
+using ValviRel.Mobile.Behaviours.LocalNotificationBehaviour;
 using ValviRel.Mobile.Interfaces;
 using ValviRel.Mobile.Platforms.Android.DependencyService;
 using ValviRel.Mobile.Platforms.Android.SecureStorage;
@@ -12,6 +13,7 @@ using ValviRel.Mobile.Services.AppState;
 using ValviRel.Mobile.Services.BioAuth;
 using ValviRel.Mobile.Services.Firebase;
 using ValviRel.Mobile.Services.Hashing;
+using ValviRel.Mobile.Services.LocalNotifications;
 using ValviRel.Mobile.Services.LocationService;
 using ValviRel.Mobile.Services.MediaService;
 using ValviRel.Mobile.Services.Notification;
@@ -40,6 +42,8 @@ namespace ValviRel.Services.Common
             builder.Services.AddSingleton<IBioAuthService, BioAuthService>();
             builder.Services.AddSingleton<IDeviceIdentifierService, DeviceIdentifierService>();
             builder.Services.AddSingleton<INotificationService, LocalNotificationService>();
+            builder.Services.AddSingleton<INotificationManagerService, NotificationManagerService>();
+            builder.Services.AddSingleton<ILocalNotificationBehaviour, LocalNotificationBehaviour>();
             builder.Services.AddSingleton<IFirebaseAnalyticsService, FirebaseAnalyticsService>();
             builder.Services.AddSingleton<IFirebaseCrashlyticsService, FirebaseCrashlyticsService>();
             builder.Services.AddSingleton<IGeoLocatorService, GeoLocatorService>();

@@ -13,6 +13,11 @@ public class ResourceConstant
     {
         public const int SummaryBarChartMarkerView = 0x7f0b0001;
     }
+
+    public class Mipmap
+    {
+        public const int appicon = 0x7f0d0001;
+    }
 }
 
 public class Resource : ResourceConstant

@@ -1,4 +1,5 @@
 using CommunityToolkit.Mvvm.Messaging;
+using ValviRel.Mobile.Behaviours.LocalNotificationBehaviour;
 using ValviRel.Mobile.Constants;
 using ValviRel.Mobile.Helpers;
 using ValviRel.Mobile.Models.Common;
@@ -125,8 +126,9 @@ public class CalendarBehaviour : ICalendarBehaviour
 
     private async Task<CalendarRecacheResult> UpdateAsync(bool hasThreadRights)
     {
-        // Determine whether we needed to wait before accessing the method
-        bool hadToWait = _updateLock.CurrentCount == 0;
+        // Determine whether we needed to wait before accessing the method (a caller with thread
+        // rights holds the lock itself)
+        bool hadToWait = !hasThreadRights && _updateLock.CurrentCount == 0;
 
         if (!hasThreadRights)
         {
@@ -197,6 +199,9 @@ public class CalendarBehaviour : ICalendarBehaviour
 
                 _lastUpdateSucceeded = true;
                 _lastUpdateHadDataChanged = _appStateService.SetCalendar(appointments, true);
+
+                // Reminders follow the refreshed calendar (resolved here, as the reminders depend on this behaviour)
+                IPlatformApplication.Current.Services.GetService<ILocalNotificationBehaviour>().UpdateLocalNotifications();
 
                 _secureStorageService.AddOrUpdateValue(MessageContants.AppointmentsLastUpdatedFromServerKey,
                     DateTime.UtcNow.ToString());
