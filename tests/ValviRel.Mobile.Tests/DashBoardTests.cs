@@ -95,8 +95,8 @@ public class DashBoardTests
         async Task<FeedDetailViewModel> OpenAsync(int index)
         {
             await TestApp.Until(() => Tab() is FeedViewModel { Items.Count: 3 });
-            TestApp.OnMain(() => ((FeedViewModel)Tab()).SelectedItem = ((FeedViewModel)Tab()).Items[index]);
-            await TestApp.Until(() => Tab() is FeedDetailViewModel { Body: not null });
+            var item = TestApp.OnMain(() => ((FeedViewModel)Tab()).SelectedItem = ((FeedViewModel)Tab()).Items[index]);
+            await TestApp.Until(() => Tab() is FeedDetailViewModel { Body: not null, Item.Title: not null } detail && detail.Item.Id == item.Id);
             return (FeedDetailViewModel)Tab();
         }
 
