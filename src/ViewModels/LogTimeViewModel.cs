@@ -4,6 +4,7 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
 using ValviRel.Behaviours.CalendarBehaviour;
+using ValviRel.Mobile.Extensions;
 using ValviRel.Mobile.Models.Common;
 using ValviRel.Mobile.Resources;
 using ValviRel.Mobile.Services.AppState;
@@ -73,9 +74,11 @@ namespace ValviRel.ViewModels
         async Task RefreshCV()
         {
             IsRefreshing = true;
-            await _calendarBehaviour.UpdateAsync();
+            var result = await _calendarBehaviour.UpdateAsync();
             LoadShifts();
             IsRefreshing = false;
+            if (result.ApiResponse.IsUnauthorised(null))
+                await ReAuthoriseUserAsync();
         }
 
         [RelayCommand]

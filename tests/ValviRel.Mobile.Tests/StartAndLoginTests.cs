@@ -3,6 +3,7 @@ using CommunityToolkit.Mvvm.Input;
 using ValviRel.Mobile.Resources;
 using ValviRel.Mobile.ViewModels;
 using ValviRel.Mobile.Views;
+using ValviRel.ViewModels;
 using Xunit;
 
 namespace ValviRel.Mobile.Tests;
@@ -104,8 +105,10 @@ public class StartAndLoginTests
         Assert.Equal("We could not find an account with that email address.", TestApp.LastAlert.Message);
     }
 
-    [Fact]
-    public async Task ARevokedTokenReturnsToTheLoginPage()
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public async Task ARevokedTokenReturnsToTheLoginPage(bool byPullToRefresh)
     {
         await using var app = await TestApp.StartAsync();
         await TestApp.LoginAsync();
@@ -114,9 +117,14 @@ public class StartAndLoginTests
             app.Backend.State.RevokedTokens.Add(TestApp.Api.LoggedInAccount.Token);
 
         var dashBoard = TestApp.OnMain(() => (DashBoardViewModel)TestApp.CurrentPage.BindingContext);
-        var summary = TestApp.OnMain(() => (SummaryViewViewModel)dashBoard.Items[2].Content.BindingContext);
-        TestApp.OnMain(() => dashBoard.SelectedIndex = 2);
-        TestApp.OnMain(() => summary.SelectedChart = summary.AvailableCharts[0]);
+        if (byPullToRefresh)
+            await TestApp.OnMain(() => ((LogTimeViewModel)dashBoard.Items[0].Content.BindingContext).RefreshCVCommand.ExecuteAsync(null));
+        else
+        {
+            var summary = TestApp.OnMain(() => (SummaryViewViewModel)dashBoard.Items[2].Content.BindingContext);
+            TestApp.OnMain(() => dashBoard.SelectedIndex = 2);
+            TestApp.OnMain(() => summary.SelectedChart = summary.AvailableCharts[0]);
+        }
 
         await TestApp.Until(() => TestApp.CurrentPage is LoginPage);
         Assert.Null(TestApp.Api.LoggedInAccount);
