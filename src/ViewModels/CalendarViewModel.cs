@@ -171,7 +171,7 @@ namespace ValviRel.Mobile.ViewModels
                     if (appointment.IsShift)
                     {
                         currentMeeting.From = DateTimeHelpers.GetUKDateTime(appointment.Shift.StartTime).DateTime;
-                        currentMeeting.To = DateTimeHelpers.GetUKDateTime(appointment.Shift.StartTime).DateTime.AddHours(1);
+                        currentMeeting.To = currentMeeting.From.Hour < 23 ? currentMeeting.From.AddHours(1) : currentMeeting.From.Date.AddDays(1).AddTicks(-1);
                         currentMeeting.EventName = appointment.SiteName;
                         currentMeeting.AddressLine1 = appointment.AddressLine1;
                         currentMeeting.AddressLine2 = appointment.AddressLine2;
@@ -189,7 +189,7 @@ namespace ValviRel.Mobile.ViewModels
                     else if (appointment.IsHoliday)
                     {
                         currentMeeting.From = DateTimeHelpers.GetUKDateTime(appointment.Holiday.StartTime).DateTime;
-                        currentMeeting.To = DateTimeHelpers.GetUKDateTime(appointment.Holiday.StartTime).DateTime.AddHours(1);
+                        currentMeeting.To = currentMeeting.From.Hour < 23 ? currentMeeting.From.AddHours(1) : currentMeeting.From.Date.AddDays(1).AddTicks(-1);
                         currentMeeting.EventName = appointment.Holiday.StatusText;
                         currentMeeting.Background = new SolidColorBrush((Color)Application.Current.Resources["HolidayColour"]);
                         currentMeeting.IndicatorColour = (Color)Application.Current.Resources["HolidayColour"];
@@ -223,9 +223,8 @@ namespace ValviRel.Mobile.ViewModels
                     {
                         if (indexColour < distinctStatuses.Count)
                         {
-                            meeting.Background = distinctStatuses[indexColour % distinctStatuses.Count].Key;
+                            allMeetingsFormatted.Add(distinctStatuses[indexColour % distinctStatuses.Count].First());
                             indexColour++;
-                            allMeetingsFormatted.Add(meeting);
                         }
                     }
                 }
@@ -266,7 +265,7 @@ namespace ValviRel.Mobile.ViewModels
 
         private void ReloadAllAppointments()
         {
-            Task.Run(() =>
+            MainThread.BeginInvokeOnMainThread(() =>
             {
                 LoadCalendarDetails();
                 MainThread.BeginInvokeOnMainThread(async () =>

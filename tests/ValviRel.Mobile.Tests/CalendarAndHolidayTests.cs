@@ -7,6 +7,7 @@ using ValviRel.Mobile.Resources;
 using ValviRel.Mobile.ViewModels;
 using ValviRel.Mobile.ViewModels.Items;
 using ValviRel.Mobile.Views;
+using ValviRel.StandIn.Server;
 using ValviRel.ViewModels;
 using Xunit;
 
@@ -56,6 +57,10 @@ public class CalendarAndHolidayTests
     public async Task TheCalendarShowsTheMonthAndTheItemsOfASelectedDay()
     {
         await using var app = await TestApp.StartAsync();
+        var late = new DateTimeOffset(Day(4).AddHours(23.5), ServerState.UK.GetUtcOffset(Day(4)));
+        lock (app.Backend.State)
+            app.Backend.State.Shifts.Add(new() { ShiftId = 4001, UserEmail = Backend.Alice, SiteCode = 1001, StartTime = late, EndTime = late.AddHours(8),
+                WeekEndingDate = late, Status = "SH", ScheduledHours = 28800, Role = "Security Officer", ShiftEvidenceURLs = [] });
         var dash = await TabAsync(1);
         var cal = TestApp.OnMain(() => (CalendarViewModel)dash.Items[1].Content.BindingContext);
         var scheduler = Find<SfScheduler>(dash, 1);
@@ -74,6 +79,11 @@ public class CalendarAndHolidayTests
         Assert.True(cal.CvItemsVisibility);
         Assert.Equal([1001, 1002], cal.CvItems.Select(m => m.Appointment.Shift.ShiftId).Order());
         Assert.Equal((1, 150d), TestApp.OnMain(() => (scheduler.MonthView.NumberOfVisibleWeeks, scheduler.HeightRequest)));
+
+        // A shift starting at 23:30 is listed on its day.
+        TestApp.OnMain(() => cal.SelectedDate = Day(4));
+        await AndroidHost.WaitForIdleAsync();
+        Assert.Equal(4001, cal.CvItems.Single().Appointment.Shift.ShiftId);
 
         // Tapping a completed shift in the day's list runs the shift list's tap.
         TestApp.OnMain(() => cal.SelectedDate = Day(-3));
@@ -102,6 +112,9 @@ public class CalendarAndHolidayTests
         Assert.StartsWith(string.Format(CoreStringResources.RequestHoliday_Summary, Day(1).ToString("d"), Day(1).ToString("d")), req.Summary);
         Assert.EndsWith(": 1", req.Summary);
 
+        // The calendar is refreshed on the main thread.
+        var offMain = false;
+        cal.PropertyChanging += (s, e) => offMain |= e.PropertyName == nameof(cal.Events) && AndroidHost.Dispatcher.IsDispatchRequired;
         TestApp.OnMain(() => req.EndDate = Day(2));
         await SubmitAsync(req);
         await TestApp.Until(() => TestApp.CurrentPage is DashBoardPage);
@@ -111,6 +124,7 @@ public class CalendarAndHolidayTests
             Assert.Contains(app.Backend.State.Holidays, h => h.UserEmail == Backend.Alice && h.Status == "HU"
                 && h.StartTime == new DateTimeOffset(Day(1), TimeSpan.Zero) && h.EndTime == new DateTimeOffset(Day(2).AddSeconds(86399), TimeSpan.Zero));
         await TestApp.Until(() => cal.Events.Any(m => m.IsHoliday && m.From.Date == Day(1)));
+        Assert.False(offMain);
         Assert.Contains(cal.CvItems, m => m.IsHoliday);
         Assert.Contains(TestApp.AppState.Appointments, a => a.IsHoliday && a.StartTime.Date == Day(1));
     }
