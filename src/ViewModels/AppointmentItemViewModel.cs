@@ -15,7 +15,7 @@ namespace ValviRel.Mobile.ViewModels
         public void UpdateAppointment(Appointment appointment)
         {
             this.Appointment = appointment;
-            OnPropertyChanged("Appointment");
+            OnPropertyChanged(string.Empty); // all properties, as they read Appointment
         }
 
         public bool IsShift => Appointment.IsShift;

@@ -186,6 +186,7 @@ public class FeedbackModalViewModel : BaseViewModel, IQueryAttributable
 
     private async Task CloseAsync(FeedbackResult feedbackResult)
     {
+        _returnedFeedback = true;
         WeakReferenceMessenger.Default.Send(new FeedBackMessages(feedbackResult));
 
         if (Shell.Current.CurrentPage == 

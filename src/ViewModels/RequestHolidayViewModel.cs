@@ -88,7 +88,7 @@ namespace ValviRel.Mobile.ViewModels
              
             try
             {
-                var CTS = CTSHelper.CreateCts();
+                using var CTS = CTSHelper.CreateCts();
 
                 var dateFrom = StartDate.Date;
                 var dateTo = EndDate.Date;

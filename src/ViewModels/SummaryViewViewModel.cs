@@ -204,7 +204,7 @@ public partial class SummaryViewViewModel : BaseViewModel
             {
                 using (var loading = UserDialogs.Instance.Loading("Loading Summary..."))
                 {
-                    var cts = CTSHelper.CreateCts();
+                    using var cts = CTSHelper.CreateCts();
                     res = await _apiService.SummaryAsync(startTime, endTime ,cts.Token);
 
                     if (res?.IsCompleted == true && res.Error == null && res.Response?.ResponseHeader?.Error == false)
@@ -244,7 +244,7 @@ public partial class SummaryViewViewModel : BaseViewModel
             }
             catch (Exception)
             {
-
+                loadedData = false;
             }
 
             if (!loadedData)
