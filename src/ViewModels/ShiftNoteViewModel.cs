@@ -166,8 +166,17 @@ namespace ValviRel.Mobile.ViewModels
 
         private async Task TakeOrChoosePicture(CameraMode mode, string? urlToReplace = null)
         {
-            if (mode == CameraMode.TakePicture) photo = await MediaPicker.Default.CapturePhotoAsync();
-            else photo = await MediaPicker.PickPhotoAsync(); 
+            try
+            {
+                if (mode == CameraMode.TakePicture) photo = await MediaPicker.Default.CapturePhotoAsync();
+                else photo = await MediaPicker.PickPhotoAsync(); 
+            }
+            catch (Exception ex)
+            {
+                // A denied permission or a failed picker: tell the user rather than crash.
+                await _alertService.ShowAlertAsync("", ex.Message, CoreStringResources.Alert_Button_OK);
+                return;
+            }
             if (photo != null)
             {
                 // save the file into local storage
@@ -188,7 +197,10 @@ namespace ValviRel.Mobile.ViewModels
                 await localFileStream.WriteAsync(data, 0, data.Length);
                 Platforms.Android.DependencyService.SavePictureService.SavePicture(data, _fileName);
 
-                int itemCount = ImageUrls.Count;
+                // A replaced photo gives up its place and its file; a new one goes last.
+                int itemCount = ImageUrls.IndexOf(urlToReplace);
+                if (itemCount >= 0) { ImageUrls.RemoveAt(itemCount); DeletePhoto(urlToReplace); }
+                else itemCount = ImageUrls.Count;
                 ImageUrls.Insert(itemCount, localFilePath);
             }
             OnPropertyChanged(nameof(CanAddPhotos));

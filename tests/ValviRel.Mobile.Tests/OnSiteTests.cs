@@ -109,6 +109,14 @@ public class OnSiteTests
         Assert.Equal("SH", Server(app).Status);
         await Run(start.CancelCommand);
         await TestApp.Until(() => TestApp.CurrentPage is DashBoardPage);
+
+        // Later, past the hour-long window after the start, the earlier tap must not keep the shift startable.
+        var item = TestApp.OnMain(() => ((LogTimeViewModel)Dashboard.Items[0].Content.BindingContext)
+            .Shifts.OfType<ShiftItemViewModel>().Single(s => s.Appointment.Shift.ShiftId == 1001));
+        item.Appointment.Shift.StartTime = DateTimeOffset.UtcNow.AddMinutes(-70);
+        await TestApp.OnMain(() => item.ShiftTapped(item.Appointment));
+        Assert.Equal(R.LogTime_NotStartYet_AlertTitle, TestApp.LastAlert.Title);
+        Assert.IsType<DashBoardPage>(TestApp.CurrentPage);
     }
 
     [Fact]
@@ -169,6 +177,12 @@ public class OnSiteTests
         var onSite = await StartOnSiteAsync();
         var note = await OpenNoteAsync(onSite);
         AndroidHost.PictureFile = Picture();
+        AndroidHost.GrantedPermissions.Remove(Manifest.Permission.Camera);
+        AndroidHost.Answer(R.TaskNote_FromCamera);
+        await Run(note.AddPhotoCommand);
+        await TestApp.Until(() => TestApp.LastAlert?.Message?.Contains("not granted") == true);
+        Assert.Empty(AndroidHost.Errors);
+        AndroidHost.GrantedPermissions.Add(Manifest.Permission.Camera);
         AndroidHost.Answer(R.TaskNote_FromCamera);
         TestApp.OnMain(() => note.Note = "All quiet");
         await Run(note.AddPhotoCommand);
@@ -180,7 +194,11 @@ public class OnSiteTests
 
         note = await OpenNoteAsync(onSite);
         Assert.Contains("editor: All quiet", AndroidHost.Describe());
-        Assert.Single(note.ImageUrls);
+        var first = Assert.Single(note.ImageUrls);
+        AndroidHost.Answer(R.TaskNote_Photo_ReplaceFromCamera);
+        await Run(note.PhotoTappedCommand, first);
+        Assert.NotEqual(first, Assert.Single(note.ImageUrls));
+        Assert.False(File.Exists(first));
         await TestApp.OnMain(() => Shell.Current.GoToAsync(".."));
 
         var feedback = await EndAsync(onSite);

@@ -160,7 +160,8 @@ public partial class ShiftItemViewModel : AppointmentItemViewModel
     public long PinBefore { get { return Convert.ToInt32(Appointment.Shift.PinInBefore); } }
 
     /// <summary>
-    /// Set only by ShiftTapped, which sets the pin flags to true and never back to false.
+    /// Set only by ShiftTapped, which clears the pin flags and IsShiftEnabled at each tap of a
+    /// security user before deciding them again.
     /// </summary>
     public bool IsPinAfter { get; set; }
 
@@ -242,6 +243,7 @@ public partial class ShiftItemViewModel : AppointmentItemViewModel
 
             if (IsSecurityUser)
             {
+                IsPinAfter = IsPinBefore = IsShiftEnabled = false;
                 var st = shift.Appointment.StartTime;
                 // With no windows set, a security user may start any time between start and end.
                 // Before the start, PinBefore is 0, so only a start under a minute away passes.
@@ -277,8 +279,7 @@ public partial class ShiftItemViewModel : AppointmentItemViewModel
                 {
 
                     // This branch decides only when the start is within the same hour, with Days
-                    // and Hours both 0. Otherwise IsShiftEnabled keeps whatever an earlier tap
-                    // left.
+                    // and Hours both 0. Otherwise IsShiftEnabled stays false.
                     var diff = shift.Appointment.StartTime - DateTimeOffset.UtcNow;
 
                     var hrs = diff.Hours;
