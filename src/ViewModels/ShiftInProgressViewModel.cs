@@ -295,7 +295,8 @@ public partial class ShiftInProgressViewModel : BaseViewModel, IQueryAttributabl
             if (!timer.IsRunning)
             {
                 timer.Interval = TimeSpan.FromSeconds(15);
-                timer.Tick += (s, e) => Tick();
+                timer.Tick -= Tick;
+                timer.Tick += Tick;
                 timer.Start();
                 _timerStarted = true;
             }
@@ -328,7 +329,8 @@ public partial class ShiftInProgressViewModel : BaseViewModel, IQueryAttributabl
         if (!_timerStarted)
         {
             timer.Interval = TimeSpan.FromSeconds(15);
-            timer.Tick += (s, e) => Tick();
+            timer.Tick -= Tick;
+            timer.Tick += Tick;
             timer.Start();
             _timerStarted = true;
         }
@@ -395,7 +397,7 @@ public partial class ShiftInProgressViewModel : BaseViewModel, IQueryAttributabl
        
     }
 
-    void Tick()
+    void Tick(object sender = null, EventArgs e = null)
     {
         OnPropertyChanged(nameof(LoggedDuration));
         OnPropertyChanged(nameof(ProgressPercent));

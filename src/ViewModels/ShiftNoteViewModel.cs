@@ -219,7 +219,7 @@ namespace ValviRel.Mobile.ViewModels
         {
             _popupService.ShowPopup(CoreStringResources.Loading_SavingNote);
             AppState.SaveToFile();
-            _noteSaved = true;
+            NoteSaved = true;
             await Shell.Current.GoToAsync("..");
             WeakReferenceMessenger.Default.Send(new ShiftNoteMessageService("On Site"));
             _popupService.HidePopup();

@@ -330,7 +330,7 @@ public partial class ShiftItemViewModel : AppointmentItemViewModel
             }
             else if (shift.isMissed)
             {
-                await _alertService.ShowAlertAsync(CoreStringResources.LogTime_ShiftMissed_AlertTitle, string.Format(CoreStringResources.LogTime_ShiftMissed_AlertMessage, shift.Appointment.StartTime.ToString("HH:mm tt"), shift.Appointment.EndTime.ToString("HH:mm tt")), CoreStringResources.Alert_Button_OK);
+                await _alertService.ShowAlertAsync(CoreStringResources.LogTime_ShiftMissed_AlertTitle, string.Format(CoreStringResources.LogTime_ShiftMissed_AlertMessage, shift.Appointment.StartTime.ToString("hh:mm tt"), shift.Appointment.EndTime.ToString("hh:mm tt")), CoreStringResources.Alert_Button_OK);
 
                 return;
             }
@@ -361,7 +361,7 @@ public partial class ShiftItemViewModel : AppointmentItemViewModel
             }
             else if (IsSecurityUser && !IsShiftEnabled)
             {
-                string TimeMsg = string.Format(CoreStringResources.LogTime_NotStartYet_AlertMessage, shift.Appointment.StartTime.ToString("HH:mm tt"), shift.Appointment.StartTime.ToString("dddd"));
+                string TimeMsg = string.Format(CoreStringResources.LogTime_NotStartYet_AlertMessage, shift.Appointment.StartTime.ToString("hh:mm tt"), shift.Appointment.StartTime.ToString("dddd"));
 
                 var change = await _alertService.ShowAlertAsync(CoreStringResources.LogTime_NotStartYet_AlertTitle, TimeMsg, CoreStringResources.Calendar_RequestHolidayCTA, CoreStringResources.Alert_Button_OK);
 
@@ -375,7 +375,7 @@ public partial class ShiftItemViewModel : AppointmentItemViewModel
 
             else if (!IsSecurityUser && (shift.Appointment.StartTime > DateTime.UtcNow))
             {
-                string TimeMsg = string.Format(CoreStringResources.LogTime_NotStartYet_AlertMessage, shift.Appointment.StartTime.ToString("HH:mm tt"), shift.Appointment.StartTime.ToString("dddd"));
+                string TimeMsg = string.Format(CoreStringResources.LogTime_NotStartYet_AlertMessage, shift.Appointment.StartTime.ToString("hh:mm tt"), shift.Appointment.StartTime.ToString("dddd"));
                 var change = await _alertService.ShowAlertAsync(CoreStringResources.LogTime_NotStartYet_AlertTitle, TimeMsg, CoreStringResources.Calendar_RequestHolidayCTA, CoreStringResources.Alert_Button_OK);
 
                 if (change)
