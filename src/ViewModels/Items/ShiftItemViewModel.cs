@@ -160,7 +160,8 @@ public partial class ShiftItemViewModel : AppointmentItemViewModel
     public long PinBefore { get { return Convert.ToInt32(Appointment.Shift.PinInBefore); } }
 
     /// <summary>
-    /// Set only by ShiftTapped, which sets the pin flags to true and never back to false.
+    /// Set only by ShiftTapped, which clears the pin flags and IsShiftEnabled at each tap of a
+    /// security user before deciding them again.
     /// </summary>
     public bool IsPinAfter { get; set; }
 
@@ -242,6 +243,7 @@ public partial class ShiftItemViewModel : AppointmentItemViewModel
 
             if (IsSecurityUser)
             {
+                IsPinAfter = IsPinBefore = IsShiftEnabled = false;
                 var st = shift.Appointment.StartTime;
                 // With no windows set, a security user may start any time between start and end.
                 // Before the start, PinBefore is 0, so only a start under a minute away passes.
@@ -277,8 +279,7 @@ public partial class ShiftItemViewModel : AppointmentItemViewModel
                 {
 
                     // This branch decides only when the start is within the same hour, with Days
-                    // and Hours both 0. Otherwise IsShiftEnabled keeps whatever an earlier tap
-                    // left.
+                    // and Hours both 0. Otherwise IsShiftEnabled stays false.
                     var diff = shift.Appointment.StartTime - DateTimeOffset.UtcNow;
 
                     var hrs = diff.Hours;
@@ -329,7 +330,7 @@ public partial class ShiftItemViewModel : AppointmentItemViewModel
             }
             else if (shift.isMissed)
             {
-                await _alertService.ShowAlertAsync(CoreStringResources.LogTime_ShiftMissed_AlertTitle, string.Format(CoreStringResources.LogTime_ShiftMissed_AlertMessage, shift.Appointment.StartTime.ToString("HH:mm tt"), shift.Appointment.EndTime.ToString("HH:mm tt")), CoreStringResources.Alert_Button_OK);
+                await _alertService.ShowAlertAsync(CoreStringResources.LogTime_ShiftMissed_AlertTitle, string.Format(CoreStringResources.LogTime_ShiftMissed_AlertMessage, shift.Appointment.StartTime.ToString("hh:mm tt"), shift.Appointment.EndTime.ToString("hh:mm tt")), CoreStringResources.Alert_Button_OK);
 
                 return;
             }
@@ -360,7 +361,7 @@ public partial class ShiftItemViewModel : AppointmentItemViewModel
             }
             else if (IsSecurityUser && !IsShiftEnabled)
             {
-                string TimeMsg = string.Format(CoreStringResources.LogTime_NotStartYet_AlertMessage, shift.Appointment.StartTime.ToString("HH:mm tt"), shift.Appointment.StartTime.ToString("dddd"));
+                string TimeMsg = string.Format(CoreStringResources.LogTime_NotStartYet_AlertMessage, shift.Appointment.StartTime.ToString("hh:mm tt"), shift.Appointment.StartTime.ToString("dddd"));
 
                 var change = await _alertService.ShowAlertAsync(CoreStringResources.LogTime_NotStartYet_AlertTitle, TimeMsg, CoreStringResources.Calendar_RequestHolidayCTA, CoreStringResources.Alert_Button_OK);
 
@@ -374,7 +375,7 @@ public partial class ShiftItemViewModel : AppointmentItemViewModel
 
             else if (!IsSecurityUser && (shift.Appointment.StartTime > DateTime.UtcNow))
             {
-                string TimeMsg = string.Format(CoreStringResources.LogTime_NotStartYet_AlertMessage, shift.Appointment.StartTime.ToString("HH:mm tt"), shift.Appointment.StartTime.ToString("dddd"));
+                string TimeMsg = string.Format(CoreStringResources.LogTime_NotStartYet_AlertMessage, shift.Appointment.StartTime.ToString("hh:mm tt"), shift.Appointment.StartTime.ToString("dddd"));
                 var change = await _alertService.ShowAlertAsync(CoreStringResources.LogTime_NotStartYet_AlertTitle, TimeMsg, CoreStringResources.Calendar_RequestHolidayCTA, CoreStringResources.Alert_Button_OK);
 
                 if (change)
