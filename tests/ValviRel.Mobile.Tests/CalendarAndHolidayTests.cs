@@ -77,7 +77,10 @@ public class CalendarAndHolidayTests
         TestApp.OnMain(() => cal.SelectedDate = Day(0));
         await AndroidHost.WaitForIdleAsync();
         Assert.True(cal.CvItemsVisibility);
-        Assert.Equal([1001, 1002], cal.CvItems.Select(m => m.Appointment.Shift.ShiftId).Order());
+        // Alice's shifts starting today (1001, and 1002 unless it starts after midnight).
+        var today = app.Backend.State.Shifts.Where(s => s.UserEmail == Backend.Alice && s.StartTime.Date == Day(0)).Select(s => s.ShiftId);
+        Assert.Contains(1001, today);
+        Assert.Equal(today.Order(), cal.CvItems.Select(m => m.Appointment.Shift.ShiftId).Order());
         Assert.Equal((1, 150d), TestApp.OnMain(() => (scheduler.MonthView.NumberOfVisibleWeeks, scheduler.HeightRequest)));
 
         // A shift starting at 23:30 is listed on its day.
