@@ -2,6 +2,7 @@ using Acr.UserDialogs;
 using Android;
 using CommunityToolkit.Mvvm.Input;
 using Microsoft.Maui.Devices.Sensors;
+using ValviRel.Mobile.Helpers;
 using ValviRel.Mobile.ViewModels;
 using ValviRel.Mobile.ViewModels.Items;
 using ValviRel.Mobile.Views;
@@ -183,11 +184,20 @@ public class OnSiteTests
         Assert.Single(note.ImageUrls);
         await TestApp.OnMain(() => Shell.Current.GoToAsync(".."));
 
+        // The photo store refuses the upload: the shift stays in progress with its photo kept.
+        var container = WebHelper.BlobContainerUrl;
+        WebHelper.BlobContainerUrl = container + "-gone";
         var feedback = await EndAsync(onSite);
         Assert.Equal(R.EndShift_Feedback_Screen1_Title, feedback.Screen1Title);
         await Run(feedback.PickHappyCommand);
         TestApp.OnMain(() => feedback.Comment = "Fine");
         await Run(feedback.SubmitCommand);
+        await TestApp.Until(() => TestApp.LastAlert?.Title == R.EndShift_Failed_AlertTitle);
+        Assert.Equal(("IP", 1), (Server(app).Status, note.ImageUrls.Count(File.Exists)));
+
+        WebHelper.BlobContainerUrl = container;
+        AndroidHost.Answer(R.Alert_Button_Yes);
+        await Run(onSite.EndShiftCommand);
         await TestApp.Until(() => TestApp.CurrentPage is DashBoardPage && !Dashboard.IsOnSiteTabShift);
 
         var shift = Server(app);

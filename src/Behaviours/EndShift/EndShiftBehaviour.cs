@@ -59,7 +59,9 @@ public class EndShiftBehaviour : IEndShiftBehaviour
             }
         };
 
-        await AttachPhotos(appointment, request, cts.Token);
+        // A shift photo that could not be uploaded fails the book off, so the photos are kept
+        if (!await AttachPhotos(appointment, request, cts.Token))
+            return HttpResult<BookResponseSet>.FromException(new IOException("A shift photo could not be uploaded"));
 
         var result = await _apiService.BookAsync(request, cts.Token);
 
@@ -79,7 +81,7 @@ public class EndShiftBehaviour : IEndShiftBehaviour
         return result;
     }
 
-    private async Task AttachPhotos(Appointment appointment, BookRequestSet request, CancellationToken cancellationTkn)
+    private async Task<bool> AttachPhotos(Appointment appointment, BookRequestSet request, CancellationToken cancellationTkn)
     {
         var shiftDirectory = Path.Combine(FileConstants.ShiftPhotoCachePath, appointment.UniqueId);
 
@@ -103,6 +105,7 @@ public class EndShiftBehaviour : IEndShiftBehaviour
         }
 
         request.ClockRequest.ShiftEvidenceURLs = uploadedUrls.ToArray();
+        return uploadedUrls.Count == files.Count;
     }
 
     private bool DeletePhotosStorage(string uniqueId)
