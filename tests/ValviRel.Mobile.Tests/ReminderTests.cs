@@ -54,6 +54,36 @@ public class ReminderTests
     }
 
     [Fact]
+    public async Task AShownReminderKeepsTheLaterShiftsReminders()
+    {
+        await using var app = await TestApp.StartAsync();
+        var start = DateTimeOffset.FromUnixTimeSeconds(DateTimeOffset.UtcNow.AddDays(3).ToUnixTimeSeconds());
+        lock (app.Backend.State)
+            app.Backend.State.Shifts.Add(new ServerShift { ShiftId = 1010, UserEmail = Backend.Alice, SiteCode = 1001, StartTime = start, EndTime = start.AddHours(8), WeekEndingDate = StandIn.Server.ServerState.WeekEnding(start), Status = "SH", ScheduledHours = 28800, BookOffRequired = true });
+        await LoginAsync();
+        Assert.NotNull(AlarmAt(start - NotificationConstants.BookOnAdvancedWarningTime));
+
+        Fire(AlarmAt(Shift(app, 1002).StartTime - NotificationConstants.BookOnAdvancedWarningTime));
+        await TestApp.Until(() => AndroidHost.Notifications.Count == 1);
+        Assert.NotNull(AlarmAt(start - NotificationConstants.BookOnAdvancedWarningTime));
+    }
+
+    [Fact]
+    public async Task AnUnreadableLastUpdateTimeDoesNotHoldUpLaterRefreshes()
+    {
+        await using var app = await TestApp.StartAsync();
+        var dash = await LoginAsync();
+        var alarm = AlarmAt(Shift(app, 1002).StartTime - NotificationConstants.BookOnAdvancedWarningTime);
+
+        // Written under a German culture, before the phone's language changed.
+        await TestApp.OnMain(() => SecureStorage.Default.SetAsync(MessageContants.AppointmentsLastUpdatedFromServerKey, "25.01.2026 14:30:00"));
+        Fire(alarm);
+        await AndroidHost.WaitForIdleAsync();
+        var refresh = TestApp.OnMain(() => ((LogTimeViewModel)dash.Items[0].Content.BindingContext).RefreshCVCommand.ExecuteAsync(null));
+        await TestApp.Until(() => refresh.IsCompleted);
+    }
+
+    [Fact]
     public async Task WithoutNotificationPermissionNoReminderIsSet()
     {
         await using var app = await TestApp.StartAsync();
@@ -102,6 +132,7 @@ public class ReminderTests
         await TestApp.Until(() => shift.Status == "WU");
         await AndroidHost.WaitForIdleAsync();
         Assert.DoesNotContain(endAlarm, AndroidHost.Alarms);
+        Assert.NotNull(AlarmAt(Shift(app, 1002).StartTime - NotificationConstants.BookOnAdvancedWarningTime));
     }
 
     [Fact]

@@ -118,11 +118,10 @@ namespace ValviRel.Mobile.Behaviours.LocalNotificationBehaviour
                     return;
                 }
 
-                // Rescheduling from this one-day-either-side window cancels all pending reminders
-                // first. Reminders for shifts outside the window are gone until
-                // UpdateLocalNotifications runs.
+                // Rescheduling cancels all pending reminders first, so every shift's reminders are
+                // set again; the shift is then looked up in this one-day-either-side window.
                 var shifts = _appState.GetCalendar(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(1), CalendarFilterBy.Shifts);
-                ScheduleNotifications(shifts);
+                UpdateLocalNotifications();
                 var shiftsStillRelevant = shifts?.FirstOrDefault(a => a.UniqueId == uniqueId);
 
                 // A start reminder needs the shift to still be Scheduled, and an end reminder
@@ -292,7 +291,7 @@ namespace ValviRel.Mobile.Behaviours.LocalNotificationBehaviour
             var localNotificationId = -1;
             if(_notificationIdLookup.TryGetValue(id, out localNotificationId))
             {
-                _localNotificationService.CancelAllNotifictions();
+                _localNotificationService.CancelNotification(localNotificationId);
             }
         }
     }

@@ -8,6 +8,7 @@ namespace ValviRel.Mobile.Services.LocalNotifications
         void SendNotification(string title, string message, DateTime? notifyTime = null);
         void ReceiveNotification(string title, string message);
         void CancelAllNotifictions();
+        void CancelNotification(int id);
         public PermissionStatus CurrentPermissionStatus { get; }
     }
 }

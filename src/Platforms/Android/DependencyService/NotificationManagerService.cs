@@ -78,6 +78,14 @@ public class NotificationManagerService : INotificationManagerService
         _alarms.Clear();
     }
 
+    /// <summary>
+    /// Cancels the waiting reminder that was given this notification id.
+    /// </summary>
+    public void CancelNotification(int id)
+    {
+        Alarms.Cancel(PendingIntent.GetBroadcast(AppContext, id, new Intent(AppContext, typeof(AlarmHandler)), PendingIntentFlags.UpdateCurrent | PendingIntentFlags.Immutable));
+    }
+
     private void Show(string title, string message)
     {
         var intent = new Intent(AppContext, typeof(MainActivity)).PutExtra(TitleKey, title).PutExtra(MessageKey, message);

@@ -230,15 +230,24 @@ public class CalendarBehaviour : ICalendarBehaviour
     {
         await _updateLock.WaitAsync();
 
-        // Early return if we have a recent update
-        if (_secureStorageService.GetValueOrDefault(MessageContants.AppointmentsLastUpdatedFromServerKey, "") is { Length: > 0 } lastUpdatedString)
+        try
         {
-            DateTime lastUpdated = DateTime.Parse(lastUpdatedString);
-            if (lastUpdated > DateTime.UtcNow.Subtract(BehaviourConstants.AppointmentUpdatePeriod))
+            // Early return if we have a recent update
+            if (_secureStorageService.GetValueOrDefault(MessageContants.AppointmentsLastUpdatedFromServerKey, "") is { Length: > 0 } lastUpdatedString)
             {
-                _updateLock.Release();
-                return true;
+                DateTime lastUpdated = DateTime.Parse(lastUpdatedString);
+                if (lastUpdated > DateTime.UtcNow.Subtract(BehaviourConstants.AppointmentUpdatePeriod))
+                {
+                    _updateLock.Release();
+                    return true;
+                }
             }
+        }
+        catch
+        {
+            // A timestamp that cannot be read or parsed must not leave the lock held
+            _updateLock.Release();
+            throw;
         }
 
         var updateResult = await UpdateAsync(hasThreadRights: true);
