@@ -155,6 +155,19 @@ public class OnSiteTests
         return TestApp.OnMain(() => (ShiftNoteViewModel)TestApp.CurrentPage.BindingContext);
     }
 
+    [Fact]
+    public async Task ANoteLeftWithoutSubmittingIsKeptThroughACheckCall()
+    {
+        await using var app = await TestApp.StartAsync();
+        var onSite = await StartOnSiteAsync();
+        var note = await OpenNoteAsync(onSite);
+        TestApp.OnMain(() => note.Note = "Gate open");
+        await TestApp.OnMain(() => Shell.Current.GoToAsync(".."));
+        await Run(onSite.CheckCallCommand);
+        await TestApp.Until(() => onSite.CheckCallTimesrf.Count == 1);
+        Assert.Equal("Gate open", TestApp.OnMain(() => onSite.ShiftNote));
+    }
+
     static async Task<FeedbackModalViewModel> EndAsync(ShiftInProgressViewModel onSite)
     {
         AndroidHost.Answer(R.Alert_Button_Yes);

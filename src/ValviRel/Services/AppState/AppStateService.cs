@@ -106,7 +106,8 @@ namespace ValviRel.Services.AppState
 
         public ExtraAppointmentData GetShiftDataCache(string uniqueId)
         {
-            if (File.Exists(_cachePath))
+            // The file is read only while nothing is held in memory, which is newer than the file
+            if (_extraShiftData == null && File.Exists(_cachePath))
             {
                 var json = File.ReadAllText(_cachePath);
 
