@@ -20,6 +20,7 @@ namespace ValviRel.Mobile.Constants
         public static string BusinessStreamCode = "BusinessStreamCode";
 
         public static string Appointments = "Appointments";
+        public static string ShiftAppointments = "ShiftAppointments";
 
         public static string SOS = "SOS";
         public static string Note = "Note";

@@ -81,7 +81,7 @@ namespace ValviRel.Mobile.Helpers
             // Rebuilding leaves Kind unspecified so the constructor below accepts any offset. It
             // also drops milliseconds, so 09:00:00.750 becomes 09:00:00.
             var normalizedDate = new DateTime(dateTimeOffset.Year, dateTimeOffset.Month, dateTimeOffset.Day, dateTimeOffset.Hour, dateTimeOffset.Minute, dateTimeOffset.Second);
-            var currentOffset = timeZone.GetUtcOffset(normalizedDate);
+            var currentOffset = timeZone.GetUtcOffset(DateTime.SpecifyKind(utcTime, DateTimeKind.Utc));
 
             return new DateTimeOffset(normalizedDate, currentOffset);
         }

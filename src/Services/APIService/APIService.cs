@@ -104,7 +104,7 @@ namespace ValviRel.Mobile.Services.APIService
         .ParseResponseWrapperFromJSONAsync<CalendarResponseSet>();
         var shifts = httpResult?.Response?.CalendarResult?.Shifts;
         if (shifts != null)
-          httpResult.Response.CalendarResult.Shifts = shifts.Where(s => (s.Status != null && allowedShiftStatus.Contains(s.Status.ToLower()))).ToArray();
+          httpResult.Response.CalendarResult.Shifts = shifts.Where(s => (s.Status != null && allowedShiftStatus.Contains(s.Status.ToLowerInvariant()))).ToArray();
 
         return httpResult;
       }
@@ -365,12 +365,13 @@ namespace ValviRel.Mobile.Services.APIService
     {
       try
       {
-        var httpResult = await WebHelper.GetAsync(
+        using var httpResult = await WebHelper.GetAsync(
           LoggedInAccount?.Token,
           LoggedInAccount?.Key,
           WebHelper.SASUrl,
           null,
-          default);
+          cancellationToken);
+        httpResult.EnsureSuccessStatusCode();
         
         var sasToken = await httpResult.Content.ReadAsStringAsync();
         if (string.IsNullOrWhiteSpace(sasToken))

@@ -263,7 +263,7 @@ namespace ValviRel.Services.AppState
         {
             ShiftAppointments = ShiftAppointments ?? new List<Appointment>();
             ShiftAppointments.AddRange(appointments);
-            await _secureStorageService.StoreDataAsync(MessageContants.Appointments, ShiftAppointments);
+            await _secureStorageService.StoreDataAsync(MessageContants.ShiftAppointments, ShiftAppointments);
         }
 
         public void LoadFromFile()
