@@ -2,6 +2,7 @@ using Acr.UserDialogs;
 using Android;
 using CommunityToolkit.Mvvm.Input;
 using Microsoft.Maui.Devices.Sensors;
+using ValviRel.Mobile.Helpers;
 using ValviRel.Mobile.ViewModels;
 using ValviRel.Mobile.ViewModels.Items;
 using ValviRel.Mobile.Views;
@@ -162,6 +163,19 @@ public class OnSiteTests
         return TestApp.OnMain(() => (ShiftNoteViewModel)TestApp.CurrentPage.BindingContext);
     }
 
+    [Fact]
+    public async Task ANoteLeftWithoutSubmittingIsKeptThroughACheckCall()
+    {
+        await using var app = await TestApp.StartAsync();
+        var onSite = await StartOnSiteAsync();
+        var note = await OpenNoteAsync(onSite);
+        TestApp.OnMain(() => note.Note = "Gate open");
+        await TestApp.OnMain(() => Shell.Current.GoToAsync(".."));
+        await Run(onSite.CheckCallCommand);
+        await TestApp.Until(() => onSite.CheckCallTimesrf.Count == 1);
+        Assert.Equal("Gate open", TestApp.OnMain(() => onSite.ShiftNote));
+    }
+
     static async Task<FeedbackModalViewModel> EndAsync(ShiftInProgressViewModel onSite)
     {
         AndroidHost.Answer(R.Alert_Button_Yes);
@@ -201,11 +215,20 @@ public class OnSiteTests
         Assert.False(File.Exists(first));
         await TestApp.OnMain(() => Shell.Current.GoToAsync(".."));
 
+        // The photo store refuses the upload: the shift stays in progress with its photo kept.
+        var container = WebHelper.BlobContainerUrl;
+        WebHelper.BlobContainerUrl = container + "-gone";
         var feedback = await EndAsync(onSite);
         Assert.Equal(R.EndShift_Feedback_Screen1_Title, feedback.Screen1Title);
         await Run(feedback.PickHappyCommand);
         TestApp.OnMain(() => feedback.Comment = "Fine");
         await Run(feedback.SubmitCommand);
+        await TestApp.Until(() => TestApp.LastAlert?.Title == R.EndShift_Failed_AlertTitle);
+        Assert.Equal(("IP", 1), (Server(app).Status, note.ImageUrls.Count(File.Exists)));
+
+        WebHelper.BlobContainerUrl = container;
+        AndroidHost.Answer(R.Alert_Button_Yes);
+        await Run(onSite.EndShiftCommand);
         await TestApp.Until(() => TestApp.CurrentPage is DashBoardPage && !Dashboard.IsOnSiteTabShift);
 
         var shift = Server(app);

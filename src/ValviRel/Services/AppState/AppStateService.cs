@@ -106,7 +106,8 @@ namespace ValviRel.Services.AppState
 
         public ExtraAppointmentData GetShiftDataCache(string uniqueId)
         {
-            if (File.Exists(_cachePath))
+            // The file is read only while nothing is held in memory, which is newer than the file
+            if (_extraShiftData == null && File.Exists(_cachePath))
             {
                 var json = File.ReadAllText(_cachePath);
 
@@ -262,7 +263,7 @@ namespace ValviRel.Services.AppState
         {
             ShiftAppointments = ShiftAppointments ?? new List<Appointment>();
             ShiftAppointments.AddRange(appointments);
-            await _secureStorageService.StoreDataAsync(MessageContants.Appointments, ShiftAppointments);
+            await _secureStorageService.StoreDataAsync(MessageContants.ShiftAppointments, ShiftAppointments);
         }
 
         public void LoadFromFile()
