@@ -99,6 +99,13 @@ public class OnSiteTests
         AndroidHost.IsOnline = true;
         await Run(start.StartShiftCommand);
         Assert.Equal((R.Location_Take_Photo_AlertTitle + "\n" + R.Location_Take_Photo_AlertMessage, "SH"), (TestApp.LastAlert.Title, Server(app).Status));
+        AndroidHost.GrantedPermissions.Remove(Manifest.Permission.Camera);
+        AndroidHost.Answer(R.Location_Take_Photo_Alert_TakePhotoButton);
+        await Run(start.StartShiftCommand);
+        Assert.Contains("not granted", TestApp.LastAlert.Message);
+        Assert.Equal("SH", Server(app).Status);
+        Assert.Empty(AndroidHost.Errors);
+        AndroidHost.GrantedPermissions.Add(Manifest.Permission.Camera);
 
         AndroidHost.Location = OnSite;
         AndroidHost.Answer(R.Location_Take_Photo_Alert_TryAgainButton);

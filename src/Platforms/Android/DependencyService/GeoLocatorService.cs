@@ -87,7 +87,17 @@ public class GeoLocatorService : IGeoLocatorService
 
             if (choice == CoreStringResources.Location_Take_Photo_Alert_TakePhotoButton)
             {
-                var photo = await MediaPicker.Default.CapturePhotoAsync();
+                FileResult photo;
+                try
+                {
+                    photo = await MediaPicker.Default.CapturePhotoAsync();
+                }
+                catch (Exception ex)
+                {
+                    // A denied permission or a failed camera: tell the user rather than crash.
+                    await _alertService.ShowAlertAsync("", ex.Message, CoreStringResources.Alert_Button_OK);
+                    return new ConfirmLocationResult();
+                }
                 if (photo == null)
                     return new ConfirmLocationResult();
                 return new ConfirmLocationResult(await File.ReadAllBytesAsync(photo.FullPath));
