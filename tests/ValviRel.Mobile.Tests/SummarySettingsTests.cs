@@ -41,11 +41,14 @@ public class SummarySettingsTests
 
             Assert.Equal(days.Select(d => (float)((d.ScheduledHours ?? 0) / 3600d)), chart.Data.DataSets[0].Values.Select(e => e.Y));
             Assert.Equal(days.Select(d => (float)((d.HoursWorked ?? 0) / 3600d)), chart.Data.DataSets[1].Values.Select(e => e.Y));
+            Assert.Equal(days.Select(d => (float)(d.Date.Date - DateTime.Today).TotalDays), chart.Data.DataSets[0].Values.Select(e => e.X));
+            Assert.Equal(days.Count(d => d.PayDay), chart.XAxis.LimitLines.Count);
             Assert.Equal(
                 ($"{Math.Round(days.Sum(d => d.ScheduledHours ?? 0) / 360d) / 10}", $"{Math.Round(days.Sum(d => d.HoursWorked ?? 0) / 360d) / 10}", $"{days.Count(d => d.Absence > 0)}", $"{days.Count(d => d.Holiday > 0)}"),
                 TestApp.OnMain(() => (vm.TotalHoursScheduled, vm.TotalHoursWorked, vm.TotalAbsence, vm.TotalHolidays)));
         }
         Assert.NotEqual("0", vm.TotalHolidays);
+        Assert.Single(((Delegate)typeof(SummaryViewViewModel).GetField(nameof(vm.ChartChanged), System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(vm)).GetInvocationList());
         Assert.Empty(AndroidHost.Errors);
     }
 

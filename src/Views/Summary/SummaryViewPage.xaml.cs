@@ -61,6 +61,8 @@ public partial class SummaryViewPage
 #pragma warning disable CS8629
                 SummaryChart.YGranularity = (float)1;
 #pragma warning restore CS8629
+                // Called again on each chart property change: the handler is added once.
+                summaryViewModel.ChartChanged -= ViewModel_ChartChanged;
                 summaryViewModel.ChartChanged += ViewModel_ChartChanged;
                 WeakReferenceMessenger.Default.Send(new SummaryMessageService(summaryViewModel.businessStream));
             }

@@ -26,6 +26,8 @@ public class AxisBase
     public void SetCenterAxisLabels(bool enabled) => CenterAxisLabels = enabled;
 
     public void AddLimitLine(LimitLine line) => LimitLines.Add(line);
+
+    public void RemoveAllLimitLines() => LimitLines.Clear();
 }
 
 public class XAxis : AxisBase

@@ -79,6 +79,7 @@ namespace ValviRel.Platforms.Android.CustomRenderers
 
             var data = new BarData();
             System.Collections.Generic.List<BarEntry>[] dataSetLists = null;
+            Control.XAxis.RemoveAllLimitLines();
             var legend = new System.Collections.Generic.Dictionary<int, string>();
 
             // Convert
