@@ -18,6 +18,9 @@ public class StartAndLoginTests
         Assert.IsType<App>(Application.Current);
         Assert.IsType<AppShell>(TestApp.OnMain(() => AndroidHost.Window.Page));
         Assert.IsType<LoginPage>(TestApp.CurrentPage);
+        // Suggestions off still leaves a text field.
+        var email = TestApp.OnMain(() => (Android.Widget.EditText)TestApp.CurrentPage.FindByName<Entry>("EmailEntry").Handler.PlatformView);
+        Assert.Equal(Android.Text.InputTypes.ClassText | Android.Text.InputTypes.TextFlagNoSuggestions, email.InputType);
     }
 
     [Fact]

@@ -29,15 +29,17 @@ public class CustomEntryRenderer : EntryRenderer
             {
                 UpdateBorderColor(customEntry2.BorderColor.ToAndroid());
 
+                // The control outlives a replaced element: its handler is added once and reads the current element.
+                if (e.OldElement == null)
                 Control.FocusChange += (sender, args) =>
                 {
                     if (args.HasFocus)
                     {
-                        UpdateBorderColor(customEntry2.FocusedBorderColor.ToAndroid());
+                        UpdateBorderColor(((CustomEntry)Element).FocusedBorderColor.ToAndroid());
                     }
                     else
                     {
-                        UpdateBorderColor(customEntry2.BorderColor.ToAndroid());
+                        UpdateBorderColor(((CustomEntry)Element).BorderColor.ToAndroid());
                     }
                 };
             }
@@ -54,7 +56,7 @@ public class CustomEntryRenderer : EntryRenderer
                 Control.SetAllCaps(false);
             }
 
-            Control.InputType = customEntry.TextSuggestions ? InputTypes.ClassText : InputTypes.TextFlagNoSuggestions;
+            Control.InputType = customEntry.TextSuggestions ? InputTypes.ClassText : InputTypes.ClassText | InputTypes.TextFlagNoSuggestions;
 
             if (customEntry.MaxLength > 0)
             {
