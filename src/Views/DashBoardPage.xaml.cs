@@ -188,8 +188,6 @@ public partial class DashBoardPage : ContentPage
             // Summary View
             if (SelectedTab == TabEnum.Summary)
             {
-                WeakReferenceMessenger.Default.Unregister<SummaryMessageService>(this);
-
                 if (SummaryBuissinessStream == "Cleaning")
                 {
                     await Launcher.Default.OpenAsync(new Uri("https://performancemanager.successfactors.eu/login?company=mitieshare#/login"));
@@ -242,6 +240,7 @@ public partial class DashBoardPage : ContentPage
     {
         base.OnDisappearing();
 
+        IsVisible = false;
         _app.StopTimer();
     }
 
