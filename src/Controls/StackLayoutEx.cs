@@ -55,8 +55,9 @@ namespace ValviRel.Mobile.Controls
         }
 
         /// <summary>
-        /// Reset rebuilds every row. For Add and Replace, views for new items are appended after
-        /// the existing children, and e.NewStartingIndex is not used.
+        /// Reset rebuilds every row. Remove and Replace drop the old items' views. For Add and
+        /// Replace, views for new items are appended after the existing children, and
+        /// e.NewStartingIndex is not used.
         /// </summary>
         void collection_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
@@ -75,6 +76,9 @@ namespace ValviRel.Mobile.Controls
                 {
                     foreach (var item in e.OldItems)
                     {
+                        var view = Children.OfType<View>().FirstOrDefault(c => c.BindingContext == item);
+                        if (view != null)
+                            Children.Remove(view);
                     }
                 }
             }

@@ -22,6 +22,7 @@ public partial class FeedbackModalPage : ContentPage
     {
         if (this.feedbackModalViewModel != null)
         {
+            this.feedbackModalViewModel.PickedScore -= viewModel_PickedScore;
             this.feedbackModalViewModel.PickedScore += viewModel_PickedScore;
         }
     }

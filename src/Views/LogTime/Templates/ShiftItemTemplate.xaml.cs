@@ -137,7 +137,7 @@ public partial class ShiftItemTemplate : ContentView
                 else if (isMissed)
                 {
                     await _alertService.ShowAlertAsync(CoreStringResources.LogTime_ShiftMissed_AlertTitle,
-                        string.Format(CoreStringResources.LogTime_ShiftMissed_AlertMessage, appointment.StartTime.ToString("HH:mm tt"), appointment.EndTime.ToString("HH:mm tt")),
+                        string.Format(CoreStringResources.LogTime_ShiftMissed_AlertMessage, appointment.StartTime.ToString("hh:mm tt"), appointment.EndTime.ToString("hh:mm tt")),
                         CoreStringResources.Alert_Button_OK);
                 }
             }
