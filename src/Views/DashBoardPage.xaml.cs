@@ -188,6 +188,8 @@ public partial class DashBoardPage : ContentPage
             // Summary View
             if (SelectedTab == TabEnum.Summary)
             {
+                WeakReferenceMessenger.Default.Unregister<SummaryMessageService>(this);
+
                 if (SummaryBuissinessStream == "Cleaning")
                 {
                     await Launcher.Default.OpenAsync(new Uri("https://performancemanager.successfactors.eu/login?company=mitieshare#/login"));

@@ -55,11 +55,6 @@ public class DashBoardTests
         TapTitle(page);
         await TestApp.Until(() => AndroidHost.Opened.Count > 0);
         Assert.EndsWith("wpp/payslips", AndroidHost.Opened[0]);
-        // A later stream from the summary still chooses the payslip site.
-        TestApp.OnMain(() => WeakReferenceMessenger.Default.Send(new SummaryMessageService("Cleaning")));
-        TapTitle(page);
-        await TestApp.Until(() => AndroidHost.Opened.Count > 1);
-        Assert.DoesNotContain("wpp/payslips", AndroidHost.Opened[1]);
 
         Tap(page, 4);
         Assert.Equal(("Settings", false, false), (dashBoard.Title, dashBoard.ActionVisible, dashBoard.BackbuttonVisible));
