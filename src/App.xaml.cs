@@ -23,8 +23,7 @@ public partial class App : Application
     public App()
     {
         InitializeComponent();
-        var implementation = new AppShell();
-        this.MainPage = implementation;
+        MainPage = new AppShell();
         SyncfusionLicenseProvider.RegisterLicense("YOUR_SYNCFUSION_LICENSE_KEY");
         WeakReferenceMessenger.Default.Register<GeoFenceRegionEnterMessage>(this, async (r, m) =>
        {

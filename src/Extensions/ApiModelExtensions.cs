@@ -22,7 +22,7 @@ public static class ApiModelExtensions
             return new(site.Latitude.Value, site.Longitude.Value);
         }
 
-        return null!;
+        return null;
     }
 
     public static string GetShiftTimes(this Shift shift, bool includeDay = true)

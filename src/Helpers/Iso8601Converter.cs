@@ -28,7 +28,7 @@ public class Iso8601Converter : JsonConverter
 
         if (value is Iso8601SerializableDateTimeOffset)
         {
-            return (Iso8601SerializableDateTimeOffset)value;
+            return value;
         }
 
         if (value is string)

@@ -35,9 +35,9 @@ public class ValidationHelper
 
         //3rd check the email structure is correct
         var atSplitArray = email.Split(new Char[] { '@' },StringSplitOptions.RemoveEmptyEntries);
-        var atSplitArray2 = email.Split(new string[] { "(at)" }, StringSplitOptions.RemoveEmptyEntries);
+        var atTextSplitArray = email.Split(new string[] { "(at)" }, StringSplitOptions.RemoveEmptyEntries);
 
-        if((atSplitArray.Length < 2 && atSplitArray2.Length <2) || !email.Contains('.'))
+        if((atSplitArray.Length < 2 && atTextSplitArray.Length <2) || !email.Contains('.'))
         {
             return CoreStringResources.Validation_Email_Invalid;
         }
@@ -74,8 +74,7 @@ public class ValidationHelper
             return CoreStringResources.Validation_SAP_NonNumericDetected;
         }
 
-        var sapInt = 0L;
-        if (!long.TryParse(sapNumber, out sapInt))
+        if (!long.TryParse(sapNumber, out _))
         {
             return CoreStringResources.Validation_SAP_NonNumericDetected;
         }

@@ -25,9 +25,7 @@ namespace ValviRel.Mobile.Models.Common
         public double DistanceTo(GeoPosition otherPosition)
         {
             otherPosition = otherPosition ?? throw new ArgumentNullException(nameof(otherPosition));
-            var distance = DistanceInMetres(Latitude, Longitude, otherPosition.Latitude, otherPosition.Longitude);
-
-            return distance;
+            return DistanceInMetres(Latitude, Longitude, otherPosition.Latitude, otherPosition.Longitude);
         }
 
         private static double DistanceInMetres(double lat1, double lon1, double lat2, double lon2)
