@@ -32,7 +32,7 @@ public class EndShiftBehaviour : IEndShiftBehaviour
         string imageURL = "";
         if (imageData != null)
         {
-            imageURL = await _photoUploadService.Upload(new UploadRequest(imageData, $"{DateTime.UtcNow.Ticks.ToString()}{Guid.NewGuid().ToString()}.jpg"));
+            imageURL = await _photoUploadService.Upload(new UploadRequest(imageData, $"{DateTime.UtcNow.Ticks}{Guid.NewGuid()}.jpg"));
 
             imageData = null;
         }

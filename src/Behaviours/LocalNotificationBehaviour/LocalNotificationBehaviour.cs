@@ -240,8 +240,8 @@ namespace ValviRel.Mobile.Behaviours.LocalNotificationBehaviour
             {
                 // Everything after the first hyphen is taken, so a UniqueId may itself contain
                 // hyphens.
-                var lastWord = id.IndexOf('-');
-                return id.Substring(lastWord + 1);
+                var hyphenIndex = id.IndexOf('-');
+                return id.Substring(hyphenIndex + 1);
             }
 
             return null;

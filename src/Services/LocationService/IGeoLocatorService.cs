@@ -11,5 +11,5 @@ public interface IGeoLocatorService
     GeoPosition? LastKnownPosition { get; }
     void GoToLocationSettings();
 
-    Task<ConfirmLocationResult?> ConfirmLocation(GeoPosition siteLoc, double siteRadius, bool v, bool isSecurityUser);
+    Task<ConfirmLocationResult?> ConfirmLocation(GeoPosition siteLoc, double siteRadius, bool isEndShift, bool isSecurityUser);
 }

@@ -11,7 +11,7 @@ namespace ValviRel.Controls
             Date = date;
             ScheduledHours = scheduled;
             WorkedHours = worked;
-            _x = (int)Math.Round((Date.Date - DateTime.Today).TotalDays, 0, MidpointRounding.AwayFromZero);
+            _x = Math.Round((Date.Date - DateTime.Today).TotalDays, 0, MidpointRounding.AwayFromZero);
 
             _items = new BarChart.BarChartItem[]
             {

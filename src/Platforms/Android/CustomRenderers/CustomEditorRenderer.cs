@@ -118,8 +118,8 @@ public class CustomEditorRenderer : EditorRenderer
         border.SetColor((int)global::Android.Graphics.Color.White);
         border.SetCornerRadius(radius);
 
-        int paddingInBits = (int)TypedValue.ApplyDimension(ComplexUnitType.Dip, width, Context.Resources!.DisplayMetrics);
-        border.SetStroke(paddingInBits, colour);
+        int strokeWidthInPixels = (int)TypedValue.ApplyDimension(ComplexUnitType.Dip, width, Context.Resources!.DisplayMetrics);
+        border.SetStroke(strokeWidthInPixels, colour);
 
         if ((int)Build.VERSION.SdkInt < 16)
         {

@@ -25,9 +25,9 @@ public class CustomEntryRenderer : EntryRenderer
 
         if (Control != null)
         {
-            if (e.NewElement is CustomEntry customEntry2)
+            if (customEntry != null)
             {
-                UpdateBorderColor(customEntry2.BorderColor.ToAndroid());
+                UpdateBorderColor(customEntry.BorderColor.ToAndroid());
 
                 // The control outlives a replaced element: its handler is added once and reads the current element.
                 if (e.OldElement == null)

@@ -23,11 +23,11 @@ public class CustomImageRenderer : ImageRenderer
     {
         base.OnElementChanged(e);
 
-        CustomImage rect = e.NewElement as CustomImage;
+        CustomImage image = e.NewElement as CustomImage;
 
-        if (Control != null && rect != null)
+        if (Control != null && image != null)
         {
-            SetTint(rect);
+            SetTint(image);
         }
     }
 
@@ -35,11 +35,11 @@ public class CustomImageRenderer : ImageRenderer
     {
         base.OnElementPropertyChanged(sender, e);
 
-        CustomImage rect = sender as CustomImage;
+        CustomImage image = sender as CustomImage;
 
         if (e.PropertyName == nameof(CustomImage.TintColour))
         {
-            SetTint(rect);
+            SetTint(image);
         }
     }
 

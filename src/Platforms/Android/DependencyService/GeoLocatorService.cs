@@ -68,7 +68,7 @@ public class GeoLocatorService : IGeoLocatorService
     /// The position when it is inside the site's radius; otherwise, at the user's choice, a photo
     /// taken as evidence, another try, or a failed result.
     /// </summary>
-    public async Task<ConfirmLocationResult?> ConfirmLocation(GeoPosition siteLoc, double siteRadius, bool v, bool isSecurityUser)
+    public async Task<ConfirmLocationResult?> ConfirmLocation(GeoPosition siteLoc, double siteRadius, bool isEndShift, bool isSecurityUser)
     {
         while (true)
         {

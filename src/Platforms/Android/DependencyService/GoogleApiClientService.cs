@@ -16,7 +16,7 @@ public class GoogleApiClientService : Java.Lang.Object, IGoogleApiClientService,
 
     public GoogleApiClientService(params global::Android.Gms.Common.Apis.Api[] apis)
     {
-        global::Android.Gms.Common.Apis.GoogleApiClient.Builder builder = new global::Android.Gms.Common.Apis.GoogleApiClient.Builder(global::Android.App.Application.Context, (global::Android.Gms.Common.Apis.GoogleApiClient.IConnectionCallbacks)this, (global::Android.Gms.Common.Apis.GoogleApiClient.IOnConnectionFailedListener)this);
+        global::Android.Gms.Common.Apis.GoogleApiClient.Builder builder = new global::Android.Gms.Common.Apis.GoogleApiClient.Builder(global::Android.App.Application.Context, this, this);
         foreach (global::Android.Gms.Common.Apis.Api api in apis)
         {
             builder.AddApi(api);
@@ -27,7 +27,7 @@ public class GoogleApiClientService : Java.Lang.Object, IGoogleApiClientService,
 
     public T GetClient<T>() where T : class
     {
-        return (object)_apiClient as T;
+        return _apiClient as T;
     }
 
     public bool IsConnected => _apiClient.IsConnected;

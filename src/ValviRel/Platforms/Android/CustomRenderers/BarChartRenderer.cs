@@ -52,7 +52,7 @@ namespace ValviRel.Platforms.Android.CustomRenderers
 
                 chart.Description.Text = string.Empty;
                 chart.SetDrawMarkers(true);
-                chart.Marker = new ValviRel.Platforms.Android.Controls.BalloonMarker(Context) { GetMarkerTextFunc = e.NewElement.GetMarkerTextFunc };
+                chart.Marker = new BalloonMarker(Context) { GetMarkerTextFunc = e.NewElement.GetMarkerTextFunc };
 
                 SetNativeControl(chart);
 
@@ -78,19 +78,19 @@ namespace ValviRel.Platforms.Android.CustomRenderers
             }
 
             var data = new BarData();
-            System.Collections.Generic.List<BarEntry>[] dataSetLists = null;
+            List<BarEntry>[] dataSetLists = null;
             Control.XAxis.RemoveAllLimitLines();
-            var legend = new System.Collections.Generic.Dictionary<int, string>();
+            var legend = new Dictionary<int, string>();
 
             // Convert
             foreach (var item in Element.ItemsSource.Cast<BarChart.IGroupedBarChartItem>())
             {
-                dataSetLists = dataSetLists ?? new System.Collections.Generic.List<BarEntry>[item.Items.Count()];
+                dataSetLists = dataSetLists ?? new List<BarEntry>[item.Items.Count()];
 
                 int setIndex = 0;
                 foreach (var bar in item.Items)
                 {
-                    dataSetLists[setIndex] = dataSetLists[setIndex] ?? new System.Collections.Generic.List<BarEntry>();
+                    dataSetLists[setIndex] = dataSetLists[setIndex] ?? new List<BarEntry>();
                     legend[setIndex] = bar.Label;
 
                     var barEntry = new BarEntry(
@@ -104,11 +104,11 @@ namespace ValviRel.Platforms.Android.CustomRenderers
                 if (item.Highlight)
                 {
                     var color = ((Color)Microsoft.Maui.Controls.Application.Current.Resources["ZalvaraPurple"]).ToAndroid();
-                    var layout = new LimitLine((float)item.Items.Min(i => i.X) + 0.5f, item.HighlightText);
-                    layout.LineColor = color;
-                    layout.LineWidth = 5;
-                    layout.TextColor = color;
-                    Control.XAxis.AddLimitLine(layout);
+                    var limitLine = new LimitLine((float)item.Items.Min(i => i.X) + 0.5f, item.HighlightText);
+                    limitLine.LineColor = color;
+                    limitLine.LineWidth = 5;
+                    limitLine.TextColor = color;
+                    Control.XAxis.AddLimitLine(limitLine);
                 }
             }
 
