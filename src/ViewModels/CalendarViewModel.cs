@@ -141,7 +141,6 @@ namespace ValviRel.Mobile.ViewModels
             var defaultOldestAppointmentDate = BehaviourConstants.OldestAppointmentDate;
             var defaultNewestAppointmentDate = BehaviourConstants.NewestAppointmentDate;
           
-            CancellationTokenSource cancellationTokenSource = new CancellationTokenSource();
             var appointmentsTemp = _appStateService.GetCalendar
                         (defaultOldestAppointmentDate, defaultNewestAppointmentDate, CalendarFilterBy.All).ToObservableCollection();
 
@@ -244,10 +243,8 @@ namespace ValviRel.Mobile.ViewModels
                 NumberOfVisibleWeek = 1;
 
 
-                var dateSelected = EventsSelected.Where(X => X.From.Date == SelectedDate.Date &&
+                CvItems = EventsSelected.Where(X => X.From.Date == SelectedDate.Date &&
                             X.To.Date == SelectedDate.Date).ToObservableCollection();
-
-                CvItems = dateSelected;
             }
 
         }

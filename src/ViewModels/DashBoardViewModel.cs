@@ -109,7 +109,7 @@ namespace ValviRel.Mobile.ViewModels
                 ServiceProvider = IPlatformApplication.Current.Services;
                 // A missing resource key throws here, and the catch below leaves Items empty, so
                 // later Items[n] lookups throw and are caught in their own handlers.
-                Microsoft.Maui.Graphics.Color ColorBlue = (Microsoft.Maui.Graphics.Color)Application.Current.Resources["ZalvaraPurple"];
+                Microsoft.Maui.Graphics.Color tabBackgroundColor = (Microsoft.Maui.Graphics.Color)Application.Current.Resources["ZalvaraPurple"];
                 Items = new TabItemCollection()
                 {
                 };
@@ -127,30 +127,30 @@ namespace ValviRel.Mobile.ViewModels
                 settings = ServiceProvider.GetService(typeof(SettingPage)) as SettingPage;
                 feedDetails = ServiceProvider.GetService(typeof(FeedDetails)) as FeedDetails;
 
-                SfTabItem t1 = new SfTabItem { Content = logTimePage.Content, Header = "",ImageSource="shiftlist.png",BackgroundColor=ColorBlue,TextColor=Colors.White};
+                SfTabItem shiftListTab = new SfTabItem { Content = logTimePage.Content, Header = "",ImageSource="shiftlist.png",BackgroundColor=tabBackgroundColor,TextColor=Colors.White};
                 // The tab shows only the page's Content, so the page's binding context is copied
                 // over. Without it the content would inherit the tab's context instead.
-                t1.Content.BindingContext = logTimePage.BindingContext;
+                shiftListTab.Content.BindingContext = logTimePage.BindingContext;
 
-                SfTabItem t2 = new SfTabItem { Content = calendarPage.Content, Header = "" ,ImageSource="calendartab.png",BackgroundColor = ColorBlue, TextColor = Colors.White };
-                t2.Content.BindingContext = calendarPage.BindingContext;
+                SfTabItem calendarTab = new SfTabItem { Content = calendarPage.Content, Header = "" ,ImageSource="calendartab.png",BackgroundColor = tabBackgroundColor, TextColor = Colors.White };
+                calendarTab.Content.BindingContext = calendarPage.BindingContext;
 
-                SfTabItem t3 = new SfTabItem { Content = summaryView.Content, Header = "",ImageSource= "summary.png", BackgroundColor = ColorBlue, TextColor = Colors.White };
-                t3.Content.BindingContext = summaryView.BindingContext;
+                SfTabItem summaryTab = new SfTabItem { Content = summaryView.Content, Header = "",ImageSource= "summary.png", BackgroundColor = tabBackgroundColor, TextColor = Colors.White };
+                summaryTab.Content.BindingContext = summaryView.BindingContext;
 
-                SfTabItem t4 = new SfTabItem { Content = feedView.Content, Header = "", ImageSource = "announcements.png", BackgroundColor = ColorBlue, TextColor = Colors.White };
-                t4.Content.BindingContext = feedView.BindingContext;
+                SfTabItem announcementTab = new SfTabItem { Content = feedView.Content, Header = "", ImageSource = "announcements.png", BackgroundColor = tabBackgroundColor, TextColor = Colors.White };
+                announcementTab.Content.BindingContext = feedView.BindingContext;
 
-                SfTabItem t5 = new SfTabItem { Content = settings.Content, Header = "",ImageSource= "settingstabicon.png", BackgroundColor = ColorBlue, TextColor = Colors.White };
-                t5.Content.BindingContext = settings.BindingContext;
+                SfTabItem settingsTab = new SfTabItem { Content = settings.Content, Header = "",ImageSource= "settingstabicon.png", BackgroundColor = tabBackgroundColor, TextColor = Colors.White };
+                settingsTab.Content.BindingContext = settings.BindingContext;
 
                 // The order of these adds fixes the indexes the handlers use: 0 shift list, 1
                 // calendar, 2 summary, 3 announcements, 4 settings.
-                Items.Add(t1);
-                Items.Add(t2);
-                Items.Add(t3);
-                Items.Add(t4);
-                Items.Add(t5);
+                Items.Add(shiftListTab);
+                Items.Add(calendarTab);
+                Items.Add(summaryTab);
+                Items.Add(announcementTab);
+                Items.Add(settingsTab);
             }
             catch (Exception ex)
             {

@@ -40,13 +40,13 @@ namespace ValviRel.Mobile.ViewModels
                 return;
 
             var validationHelper = new ValidationHelper();
-            var valValue = validationHelper.ValidateEmail(EmailAddress);
+            var validationMessage = validationHelper.ValidateEmail(EmailAddress);
 
             // ValidateEmail returns null for a valid address, or otherwise the message to show.
-            if (valValue is not null)
+            if (validationMessage is not null)
             {
                 await _alertService.ShowAlertAsync(CoreStringResources.ValidationAlert_DefaultTitle,
-                    valValue, CoreStringResources.ValidationAlert_DefaultButton);
+                    validationMessage, CoreStringResources.ValidationAlert_DefaultButton);
                 return;
             }
 

@@ -37,7 +37,7 @@ public partial class ShiftInProgressViewModel : BaseViewModel, IQueryAttributabl
     [ObservableProperty] public bool managerHasPhoneNumber;
     [ObservableProperty] public string managerHeader;
     [ObservableProperty] public bool hasControlRoomNumber;
-    [ObservableProperty] ObservableCollection<CheckCallLog> checkCallTimesrf = new ObservableCollection<CheckCallLog>();
+    [ObservableProperty] ObservableCollection<CheckCallLog> checkCallLogs = new ObservableCollection<CheckCallLog>();
 
     Appointment _appointment = default;
     readonly IDispatcherTimer timer = Application.Current.Dispatcher.CreateTimer();
@@ -122,10 +122,10 @@ public partial class ShiftInProgressViewModel : BaseViewModel, IQueryAttributabl
                 return 100.0;
             }
 
-            var timeElapsed = anticipatedShiftEndTime.Value - DateTimeOffset.UtcNow;
-            var progressTillNow = timeElapsed.TotalSeconds / _appointment.Shift.ScheduledHours.Value * 100;
+            var timeRemaining = anticipatedShiftEndTime.Value - DateTimeOffset.UtcNow;
+            var remainingPercent = timeRemaining.TotalSeconds / _appointment.Shift.ScheduledHours.Value * 100;
 
-            return NumberExtensions.Limit(100.0 - progressTillNow, 0.0, 100.0);
+            return NumberExtensions.Limit(100.0 - remainingPercent, 0.0, 100.0);
         }
     }
 
@@ -227,7 +227,6 @@ public partial class ShiftInProgressViewModel : BaseViewModel, IQueryAttributabl
             {
                 if (m.Value.Contains("Distress"))
                 {
-                    string store = _secureStorage.GetValueOrDefault(MessageContants.SOS, "");
                     if (_secureStorage.GetValueOrDefault(MessageContants.SOS, "") == "SOS")
                     {
                         _secureStorage.AddOrUpdateValue(MessageContants.SOS, "");
@@ -264,7 +263,7 @@ public partial class ShiftInProgressViewModel : BaseViewModel, IQueryAttributabl
             return;
         }
         _checkCallTimes.Clear();
-        this.CheckCallTimesrf.Clear();
+        this.CheckCallLogs.Clear();
         var dataCache = _appStateService.GetShiftDataCache(_appointment.UniqueId);
 
         if (dataCache is not null && dataCache.CheckCallTimes is not null)
@@ -272,16 +271,16 @@ public partial class ShiftInProgressViewModel : BaseViewModel, IQueryAttributabl
             foreach (var checkCallTime in dataCache.CheckCallTimes)
             {
                 _checkCallTimes.Add(GetCheckCallTime(checkCallTime));
-                this.CheckCallTimesrf.Add(new CheckCallLog { Status = GetCheckCallTime(checkCallTime) });
+                this.CheckCallLogs.Add(new CheckCallLog { Status = GetCheckCallTime(checkCallTime) });
             }
         }
         loadData();
         RefreshCheckCall();
     }
 
-    public void OnAppearing(string UniqueData)
+    public void OnAppearing(string uniqueId)
     {
-        Prepare(UniqueData);
+        Prepare(uniqueId);
         Task.Delay(1000);
         if (HasNeededData == false)
         {
@@ -419,21 +418,21 @@ public partial class ShiftInProgressViewModel : BaseViewModel, IQueryAttributabl
             if (await AlertIfOfflineAsync() == false)
             {
                 GeoPosition position = null;
-                var useAnnoymousMise = false;
+                var inStore = false;
 
                 // Determine the current location
-                var confirLocationResult = await _locationService.ConfirmLocation(_appointment.Site?.GeoPosition(), _appointment.Site?.LatLongRadius ?? 0.0, false, _appointment.Shift.IsSecurityUser);
+                var confirmLocationResult = await _locationService.ConfirmLocation(_appointment.Site?.GeoPosition(), _appointment.Site?.LatLongRadius ?? 0.0, false, _appointment.Shift.IsSecurityUser);
 
                 // Check the location is adequate, if not return
-                if (confirLocationResult.Success is false)
+                if (confirmLocationResult.Success is false)
                 {
                     await _alertService.ShowAlertAsync("", CoreStringResources.CheckCall_FailedAlertMessage, CoreStringResources.Alert_Button_OK);
                     return;
                 }
 
                 // Get the GPS image
-                position = confirLocationResult.Location;
-                byte[] image = confirLocationResult.Image;
+                position = confirmLocationResult.Location;
+                byte[] image = confirmLocationResult.Image;
 
                 var cts = CTSHelper.CreateCts();
                 HttpResult<BookResponseSet> bookRequestSetResult;
@@ -460,7 +459,7 @@ public partial class ShiftInProgressViewModel : BaseViewModel, IQueryAttributabl
                     request.BookOffShiftNote = null;
                     request.BookOffFeedbackScore = 0;
                     request.BookOffFeedbackComment = null;
-                    request.InStore = useAnnoymousMise;
+                    request.InStore = inStore;
                     request.ShiftEvidenceURLs = new string[0];
                     bookRequestSet.ClockRequest = request;
 
@@ -486,7 +485,7 @@ public partial class ShiftInProgressViewModel : BaseViewModel, IQueryAttributabl
                     dataCache.CheckCallTimes.Add(checkCallTime);
                     _appStateService.SaveToFile();
                     _checkCallTimes.Add(GetCheckCallTime(checkCallTime));
-                    this.CheckCallTimesrf.Add(new CheckCallLog { Status = GetCheckCallTime(checkCallTime) });
+                    this.CheckCallLogs.Add(new CheckCallLog { Status = GetCheckCallTime(checkCallTime) });
                     RefreshCheckCall();
                 }
                 else if (bookRequestSetResult.IsUnauthorised(_apiService))
@@ -560,7 +559,7 @@ public partial class ShiftInProgressViewModel : BaseViewModel, IQueryAttributabl
         OnPropertyChanged(nameof(ShowCheckCallList));
         OnPropertyChanged(nameof(ShowCheckCallSummary));
         OnPropertyChanged(nameof(CanCheckCall));
-        OnPropertyChanged(nameof(CheckCallTimesrf));
+        OnPropertyChanged(nameof(CheckCallLogs));
     }
 
     [RelayCommand]
@@ -641,7 +640,7 @@ public partial class ShiftInProgressViewModel : BaseViewModel, IQueryAttributabl
                 var position = await locationService.AquireLocationAsync(500, TimeSpan.FromSeconds(60));
                 using var cts = CTSHelper.CreateCts() ?? new CancellationTokenSource();
 
-                var duressCallResult = await apiService.DuressCallAsync(position?.Latitude, position?.Longitude, duressId, siteCode, cts.Token);
+                await apiService.DuressCallAsync(position?.Latitude, position?.Longitude, duressId, siteCode, cts.Token);
             }
 
             catch { }
@@ -677,9 +676,7 @@ public partial class ShiftInProgressViewModel : BaseViewModel, IQueryAttributabl
 
             if (yesNo)
             {
-                ConfirmLocationResult? confirmLocationResult = null;
-                var confirLocationResult = await _locationService.ConfirmLocation(_appointment?.Site?.GeoPosition(), _appointment.Site?.LatLongRadius ?? 0.0, true, _appointment.Shift.IsSecurityUser);
-                confirmLocationResult = confirLocationResult;
+                var confirmLocationResult = await _locationService.ConfirmLocation(_appointment?.Site?.GeoPosition(), _appointment.Site?.LatLongRadius ?? 0.0, true, _appointment.Shift.IsSecurityUser);
 
                 if (confirmLocationResult.Success)
                 {
@@ -710,7 +707,7 @@ public partial class ShiftInProgressViewModel : BaseViewModel, IQueryAttributabl
                             {
                                 WeakReferenceMessenger.Default.Register<FeedBackMessages>(this, async (r, m) =>
                                 {
-                                    dataCache.Feedback = (FeedbackModalViewModel.FeedbackResult)m.Value;
+                                    dataCache.Feedback = m.Value;
                                     _appStateService.SaveToFile();
                                     EndShifFunction(confirmLocationResult);
                                 });

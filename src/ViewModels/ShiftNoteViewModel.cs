@@ -189,19 +189,19 @@ namespace ValviRel.Mobile.ViewModels
 
                 using FileStream localFileStream = File.OpenWrite(localFilePath);
 
-                MemoryStream portableReads = new MemoryStream();
-                await sourceStream.CopyToAsync(portableReads);
+                MemoryStream memoryStream = new MemoryStream();
+                await sourceStream.CopyToAsync(memoryStream);
 
-                Byte[] data = portableReads.ToArray();
+                Byte[] data = memoryStream.ToArray();
 
                 await localFileStream.WriteAsync(data, 0, data.Length);
                 Platforms.Android.DependencyService.SavePictureService.SavePicture(data, _fileName);
 
                 // A replaced photo gives up its place and its file; a new one goes last.
-                int itemCount = ImageUrls.IndexOf(urlToReplace);
-                if (itemCount >= 0) { ImageUrls.RemoveAt(itemCount); DeletePhoto(urlToReplace); }
-                else itemCount = ImageUrls.Count;
-                ImageUrls.Insert(itemCount, localFilePath);
+                int index = ImageUrls.IndexOf(urlToReplace);
+                if (index >= 0) { ImageUrls.RemoveAt(index); DeletePhoto(urlToReplace); }
+                else index = ImageUrls.Count;
+                ImageUrls.Insert(index, localFilePath);
             }
             OnPropertyChanged(nameof(CanAddPhotos));
         }

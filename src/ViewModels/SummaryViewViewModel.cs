@@ -409,13 +409,13 @@ public partial class SummaryViewViewModel : BaseViewModel
             return string.Empty;
         }
 
-        var groupDataItem = ItemsSources.Cast<SummaryBarChartGroupDataItem>().FirstOrDefault(i => Math.Abs(i.X - val) < 0.001);
+        var groupDataItem = ItemsSources.FirstOrDefault(i => Math.Abs(i.X - val) < 0.001);
         if (groupDataItem != null)
         {
             if(Device.RuntimePlatform == Device.iOS)
             {
-                string dayDate = groupDataItem.Date.Day < 10 ? " " : "";
-                return dayDate + $"{groupDataItem.Date.Day} {groupDataItem.Date:MMM}";
+                string padding = groupDataItem.Date.Day < 10 ? " " : "";
+                return padding + $"{groupDataItem.Date.Day} {groupDataItem.Date:MMM}";
             }
             else
             {
@@ -433,10 +433,9 @@ public partial class SummaryViewViewModel : BaseViewModel
 
     public string GetMarkerText(double val)
     {
-        var durationSchedule = TimeSpan.FromHours(val);
-        var scheduleTime = durationSchedule.Minutes;
-        string actualFormat = string.Format(CoreStringResources.Summary_Tooltip_Duration_Mins_And_Hours, 
-            Math.Floor(durationSchedule.TotalHours), scheduleTime);
-        return actualFormat;
+        var duration = TimeSpan.FromHours(val);
+        var minutes = duration.Minutes;
+        return string.Format(CoreStringResources.Summary_Tooltip_Duration_Mins_And_Hours, 
+            Math.Floor(duration.TotalHours), minutes);
     }
 }

@@ -133,7 +133,7 @@ public class OnSiteTests
         await using var app = await TestApp.StartAsync();
         var onSite = await StartOnSiteAsync();
         await Run(onSite.CheckCallCommand);
-        await TestApp.Until(() => onSite.CheckCallTimesrf.Count == 1);
+        await TestApp.Until(() => onSite.CheckCallLogs.Count == 1);
         await Run(onSite.ViewAllCheckCallsCommand);
         Assert.Single(Server(app).CheckCalls);
         Assert.True(TestApp.OnMain(() => onSite.ShowCheckCallList));
@@ -179,7 +179,7 @@ public class OnSiteTests
         TestApp.OnMain(() => note.Note = "Gate open");
         await TestApp.OnMain(() => Shell.Current.GoToAsync(".."));
         await Run(onSite.CheckCallCommand);
-        await TestApp.Until(() => onSite.CheckCallTimesrf.Count == 1);
+        await TestApp.Until(() => onSite.CheckCallLogs.Count == 1);
         Assert.Equal("Gate open", TestApp.OnMain(() => onSite.ShiftNote));
     }
 

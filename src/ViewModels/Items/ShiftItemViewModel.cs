@@ -244,7 +244,6 @@ public partial class ShiftItemViewModel : AppointmentItemViewModel
             if (IsSecurityUser)
             {
                 IsPinAfter = IsPinBefore = IsShiftEnabled = false;
-                var st = shift.Appointment.StartTime;
                 // With no windows set, a security user may start any time between start and end.
                 // Before the start, PinBefore is 0, so only a start under a minute away passes.
                 // For example, 40 seconds ahead gives Minutes 0, and 0 >= 0.
@@ -261,7 +260,6 @@ public partial class ShiftItemViewModel : AppointmentItemViewModel
                             // TimeSpan.Hours and Minutes are components, not totals. A start 1 day
                             // and 5 minutes away has Minutes 5, so the Days and Hours checks must
                             // also pass.
-                            var hrs = diff.Hours;
                             var mins = diff.Minutes;
                             
 
@@ -282,7 +280,6 @@ public partial class ShiftItemViewModel : AppointmentItemViewModel
                     // and Hours both 0. Otherwise IsShiftEnabled stays false.
                     var diff = shift.Appointment.StartTime - DateTimeOffset.UtcNow;
 
-                    var hrs = diff.Hours;
                     var mins = diff.Minutes;
 
                     mins = mins * 60;
@@ -475,11 +472,11 @@ public partial class ShiftItemViewModel : AppointmentItemViewModel
             }
             else
             {
-                string isOfflineError = "";
+                string alertTitle = "";
 
                 // An offline failure is reported by that helper. Otherwise the generic message is
                 // used when no specific reason is found.
-                if (!await AlertIfOfflinePostFailAsync(isOfflineError))
+                if (!await AlertIfOfflinePostFailAsync(alertTitle))
                 {
                     string failReason = new ErrorMessageHelper().HttpErrorMessage<CreateHolidayResponseSet>(result, ErrorMessageHelper.ModuleType.Holiday);
 
@@ -488,7 +485,7 @@ public partial class ShiftItemViewModel : AppointmentItemViewModel
                         failReason = CoreStringResources.RequestHoliday_Failed_AlertMessage;
                     }
 
-                    await _alertService.ShowAlertAsync(isOfflineError, failReason, CoreStringResources.Alert_Button_OK);
+                    await _alertService.ShowAlertAsync(alertTitle, failReason, CoreStringResources.Alert_Button_OK);
                 }
             }
         }
