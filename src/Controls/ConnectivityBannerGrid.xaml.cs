@@ -41,15 +41,15 @@ public partial class ConnectivityBannerGrid : ContentView
         BannerView.IsVisible = true;
         if (IsOnline)
         {
-            this.Banner.IsVisible = true;
-            this.Banner1.IsVisible = false;
+            this.OnlineBanner.IsVisible = true;
+            this.OfflineBanner.IsVisible = false;
 
             await Task.Delay(3000); if (IsOnline) BannerView.IsVisible = false;
         }
         else
         {
-            this.Banner.IsVisible = false;
-            this.Banner1.IsVisible = true;
+            this.OnlineBanner.IsVisible = false;
+            this.OfflineBanner.IsVisible = true;
 
         }
     }

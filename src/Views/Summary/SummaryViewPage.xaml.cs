@@ -59,7 +59,7 @@ public partial class SummaryViewPage
                 };
                 SummaryChart.XGranularity = 1;
 #pragma warning disable CS8629
-                SummaryChart.YGranularity = (float)1;
+                SummaryChart.YGranularity = 1;
 #pragma warning restore CS8629
                 // Called again on each chart property change: the handler is added once.
                 summaryViewModel.ChartChanged -= ViewModel_ChartChanged;

@@ -1,7 +1,7 @@
 namespace ValviRel.Mobile.Views.Calendar.ShiftInProgress;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
-public partial class ShiftInProgressPage : global::Microsoft.Maui.Controls.ContentPage {
+public partial class ShiftInProgressPage : ContentPage {
 private sealed partial class CheckCallLogTemplate {
 internal object LoadDataTemplate() {
 // Zero spacing leaves the label's trailing space as the only gap before the status.

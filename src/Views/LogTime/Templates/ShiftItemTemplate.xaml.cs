@@ -97,13 +97,13 @@ public partial class ShiftItemTemplate : ContentView
                     var hours = timeDifference.Hours;
                     var minutes = timeDifference.Minutes;
                     minutes = minutes * 60;
-                    var days2 = timeDifference.Days;
-                    if (days2 == 0 && hours == 0)
+                    var days = timeDifference.Days;
+                    if (days == 0 && hours == 0)
                     {
                         if (appointment.StartTime < DateTimeOffset.UtcNow)
                         {
-                            var val = minutes > 0 ? minutes : minutes * -1;
-                            if (pinAftVal >= val)
+                            var absMinutes = minutes > 0 ? minutes : minutes * -1;
+                            if (pinAftVal >= absMinutes)
                             {
                                 isPinAfter = true;
                             }
