@@ -216,15 +216,10 @@ namespace ValviRel.Mobile.ViewModels
                 {
                     var distinctStatuses =
                         meetingDate.Meetings.GroupBy(m => m.Background).OrderByDescending(g => g.Count()).ToList();
-                    var indexColour = 0;
 
-                    foreach (var meeting in meetingDate.Meetings)
+                    foreach (var statusGroup in distinctStatuses)
                     {
-                        if (indexColour < distinctStatuses.Count)
-                        {
-                            allMeetingsFormatted.Add(distinctStatuses[indexColour % distinctStatuses.Count].First());
-                            indexColour++;
-                        }
+                        allMeetingsFormatted.Add(statusGroup.First());
                     }
                 }
 
@@ -262,13 +257,10 @@ namespace ValviRel.Mobile.ViewModels
 
         private void ReloadAllAppointments()
         {
-            MainThread.BeginInvokeOnMainThread(() =>
+            MainThread.BeginInvokeOnMainThread(async () =>
             {
                 LoadCalendarDetails();
-                MainThread.BeginInvokeOnMainThread(async () =>
-                {
-                    await SelectionChanged();
-                });
+                await SelectionChanged();
             });
         }
 
