@@ -7,6 +7,7 @@ using ValviRel.Mobile.Services.LocalNotifications;
 using ValviRel.Mobile.ViewModels;
 using ValviRel.Mobile.ViewModels.Items;
 using ValviRel.Mobile.Views;
+using ValviRel.Behaviours.CalendarBehaviour;
 using ValviRel.Mobile.Views.LogTime;
 using ValviRel.ViewModels;
 using Xunit;
@@ -161,5 +162,10 @@ public class ReminderTests
 
         TestApp.OnMain(() => { toast.Action.Action(); return 0; });
         Assert.Contains(TestApp.OnMain(() => ((LogTimeViewModel)dash.Items[0].Content.BindingContext).Shifts.OfType<ShiftItemViewModel>()), s => s.Appointment.Shift.ShiftId == 1010);
+
+        // The calendar's update lock is process-wide: an update still running when the app stops
+        // would hold it and hang the next test's login, so the timer stops and that update ends first.
+        TestApp.OnMain(() => { ((App)Application.Current).StopTimer(); return 0; });
+        await TestApp.OnMain(() => TestApp.Services.GetService<ICalendarBehaviour>().UpdateIfNeededAsync());
     }
 }
